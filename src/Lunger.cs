@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Lunger : Zombie
+{
+	private void Awake()
+	{
+		this.tweakables = TweakableData.getTweakableData().lungerTweaks;
+	}
+}

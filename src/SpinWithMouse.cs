@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// Simple example script of how the camera can be rotated using the mouse.
+/// </summary>
+
+public class SpinWithMouse : MonoBehaviour
+{
+	public Transform target;
+	public float speed = 1f;
+
+	Transform mTrans;
+	
+	// Use this for initialization
+	void Start ()
+	{
+		mTrans = transform;
+	}
+
+	void OnDrag (Vector2 delta)
+	{
+		UICamera.currentTouch.clickNotification = UICamera.ClickNotification.None;
+
+		if (target != null)
+		{
+			target.localRotation = Quaternion.Euler(0f, -0.5f * delta.x * speed, 0f) * target.localRotation;
+		}
+		else
+		{
+			mTrans.localRotation = Quaternion.Euler(0f, -0.5f * delta.x * speed, 0f) * mTrans.localRotation;
+		}
+	}
+}
