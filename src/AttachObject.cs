@@ -154,7 +154,7 @@ public class AttachObject : MonoBehaviour
     /// <param name="childObject">Child object.</param>
     /// <param name="parentObject">Parent object.</param>
     /// <param name="node">Node.</param>
-    public static void AttachTo(GameObject childObject, GameObject parentObject, string node)
+    public static void AttachTo(GameObject childObject, GameObject parentObject, string node = null)
     {
         /// Attach to target node
         /// Default is to attach to target parent

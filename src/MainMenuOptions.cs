@@ -61,7 +61,7 @@ public class MainMenuOptions : MonoBehaviour
         // the menu and the audio disagree.
         soundIcon.spriteName = (bSoundEnabled) ? "Settings_SoundOn.png" : "Settings_SoundOff.png";
 
-        SaveData.SetInt("soundenabled", (bSoundEnabled) ? 1 : 0);
+        SaveData.SetInt("soundenabled", (bSoundEnabled) ? 1 : 0, true);
 
         SceneManager sceneManager = (SceneManager)SceneManager.getSceneManager();
         sceneManager.GetComponent<AudioSource>().volume = (bSoundEnabled) ? 1.0f : 0.0f;

@@ -28,7 +28,7 @@ public class PopupDialog : MonoBehaviour
 	
 	
 	public void	Show( string keyOK, string keyCancel, string keyBody, 
-					GameObject	eventReceiver, string eventOnOk, string eventOnCancel )
+					GameObject	eventReceiver = null, string eventOnOk = null, string eventOnCancel = null )
 	{
 		_eventReceiver = eventReceiver;
 		_eventOnOk = eventOnOk;

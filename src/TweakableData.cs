@@ -28,7 +28,8 @@ public class TweakableData : MonoBehaviour
         NoHerding,
         FollowHerder,
         FollowActivatedHerder,
-        FollowHerderFlag
+        FollowHerderFlag,
+        FollowClosestCreeper
     }
 
 	public enum EatHumanResultType

@@ -17,6 +17,10 @@ public class Globals
 	public static bool isFullGameUnlocked { get { return false; } }
 	public static bool isLimitedBuild { get { return false; } }
 	/// <summary>
+	/// The retail PC build keeps progress in SaveData's encrypted file and settings in its config file.
+	/// </summary>
+	public static bool isLORVOZABuild { get { return true; } }
+	/// <summary>
 	/// This is derived only from the Amazon and Nook flags, so it reads true even while the retail
 	/// flag is also true.
 	/// </summary>

@@ -1,0 +1,49 @@
+// Replacement for the Vectrosity plug-in (not Vectrosity itself; a line renderer, so a plain
+// stand-in): lines keep their points and settings so a run can read the drawn path; nothing is drawn.
+using UnityEngine;
+
+public enum LineType { Continuous, Discrete }
+
+public class VectorLine
+{
+    public string name;
+    public Vector3[] points3;
+    public Color color;
+    public Material material;
+    public float lineWidth;
+    public LineType lineType;
+    public bool active = true;
+    public float textureScale = 1f;
+    public float textureOffset;
+
+    /// <summary>The points as of the last DrawLine.</summary>
+    public Vector3[] drawnPoints = new Vector3[0];
+
+    public VectorLine(string name, Vector3[] points, Color color, Material material, float width, LineType lineType)
+    {
+        this.name = name;
+        points3 = (Vector3[])points.Clone();
+        this.color = color;
+        this.material = material;
+        lineWidth = width;
+        this.lineType = lineType;
+    }
+
+    public void Resize(Vector3[] newPoints) { points3 = (Vector3[])newPoints.Clone(); }
+}
+
+public static class Vector
+{
+    public static void DrawLine(VectorLine line) { line.drawnPoints = (Vector3[])line.points3.Clone(); }
+
+    /// <summary>Sets the caller's reference to null.</summary>
+    public static void DestroyLine(ref VectorLine line) { line = null; }
+
+    public static void SetTextureScale(VectorLine line, float textureScale) { SetTextureScale(line, textureScale, 0f); }
+
+    public static void SetTextureScale(VectorLine line, float textureScale, float offset)
+    {
+        line.textureScale = textureScale;
+        line.textureOffset = offset;
+    }
+}
