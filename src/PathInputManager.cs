@@ -144,8 +144,7 @@ public class PathInputManager : MonoBehaviour {
                                 if (!objectOnPath.GetComponent<PathFollower>().AddPathNode(destObject.transform.position))
                                 {
                                     // A refused node ends the drag; later frames ignore input
-                                    // until the press is released.
-                                    objectOnPath = null;
+                                    // until the press is released, which still starts the path.
                                     destObject = null;
                                 }
                                 else

@@ -1,5 +1,6 @@
 // Replacement for the Vectrosity plug-in (not Vectrosity itself; a line renderer, so a plain
 // stand-in): lines keep their points and settings so a run can read the drawn path; nothing is drawn.
+using System.Collections.Generic;
 using UnityEngine;
 
 public enum LineType { Continuous, Discrete }
@@ -27,6 +28,7 @@ public class VectorLine
         this.material = material;
         lineWidth = width;
         this.lineType = lineType;
+        Vector.lines.Add(this);
     }
 
     public void Resize(Vector3[] newPoints) { points3 = (Vector3[])newPoints.Clone(); }
@@ -34,10 +36,17 @@ public class VectorLine
 
 public static class Vector
 {
+    /// <summary>Every line made and not destroyed, so a run can read what was drawn.</summary>
+    public static readonly List<VectorLine> lines = new List<VectorLine>();
+
     public static void DrawLine(VectorLine line) { line.drawnPoints = (Vector3[])line.points3.Clone(); }
 
     /// <summary>Sets the caller's reference to null.</summary>
-    public static void DestroyLine(ref VectorLine line) { line = null; }
+    public static void DestroyLine(ref VectorLine line)
+    {
+        lines.Remove(line);
+        line = null;
+    }
 
     public static void SetTextureScale(VectorLine line, float textureScale) { SetTextureScale(line, textureScale, 0f); }
 

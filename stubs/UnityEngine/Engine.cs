@@ -503,14 +503,15 @@ namespace UnityEngine
         {
             Time.Advance();
             Input.BeginFrame();
-            DispatchMouseDown();
-            Physics.Step();
+            // As in Unity, Start comes before the physics step and the mouse events of the frame.
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
                 if (mb.started || mb.destroyed || !mb.awoken || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
                 mb.started = true;
                 CallMethod(mb, "Start", null, true);
             }
+            Physics.Step();
+            DispatchMouseDown();
             CallOnActive("Update");
             RunCoroutines(false);
             RunInvokes();

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty engine and a first launch (no save files); SaveData's files go to a
+/// temporary application-data folder. A test fails when a script logged an error it did not expect.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected static readonly string Home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+    protected readonly Prefabs prefabs;
+    private readonly List<string> _expectedErrors = new List<string>();
+    private int _levelsStarted;
+
+    static GameTest()
+    {
+        Directory.CreateDirectory(System.IO.Path.Combine(Home, "config"));
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(Home, "config"));
+    }
+
+    protected GameTest()
+    {
+        EngineHost.Reset();
+        EngineHost.EchoLogs = false;
+        Vector.lines.Clear();
+        foreach (string entry in Directory.GetFileSystemEntries(Home).Where(e => System.IO.Path.GetFileName(e) != "config"))
+        {
+            if (Directory.Exists(entry)) Directory.Delete(entry, true);
+            else File.Delete(entry);
+        }
+        Relaunch();
+        prefabs = new Prefabs();
+        SceneManager.LevelStarted += CountLevelStart;
+    }
+
+    public void Dispose()
+    {
+        SceneManager.LevelStarted -= CountLevelStart;
+        List<string> errors = EngineHost.Errors.Where(e => !_expectedErrors.Any(e.Contains)).ToList();
+        EngineHost.Reset();
+        Assert.Empty(errors);
+    }
+
+    private void CountLevelStart(object sender, EventArgs args) { _levelsStarted++; }
+
+    protected int LevelsStarted { get { return _levelsStarted; } }
+
+    protected void ExpectError(string part) { _expectedErrors.Add(part); }
+
+    /// <summary>A new process as far as SaveData goes: it reads its files again on next use.</summary>
+    protected static void Relaunch()
+    {
+        Type t = typeof(SaveData);
+        t.GetField("_init", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        t.GetField("_saveData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        t.GetField("_configData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>Quits the running game, then starts a fresh engine that reads the saved files.</summary>
+    protected void QuitAndRelaunch()
+    {
+        Application.Quit();
+        EngineHost.Reset();
+        EngineHost.EchoLogs = false;
+        Relaunch();
+    }
+
+    protected static string SavedFile(string name)
+    {
+        return Directory.GetFiles(Home).Single(f => f.EndsWith(name));
+    }
+
+    /// <summary>Registers a scene, loads it and steps until its SceneManager raised LevelStarted.</summary>
+    protected void Load(string name, Action build)
+    {
+        if (!Application.CanStreamedLevelBeLoaded(name)) EngineHost.RegisterScene(name, build);
+        StartScene(name);
+    }
+
+    protected void StartScene(string name)
+    {
+        int before = _levelsStarted;
+        EngineHost.LoadScene(name);
+        Assert.True(EngineHost.StepUntil(() => _levelsStarted > before, 120), "LevelStarted was not raised for " + name);
+    }
+
+    protected Level LoadLevel(Action<Level> populate, string name = "Level01")
+    {
+        Level level = null;
+        Load(name, () => level = Scenes.BuildLevel(prefabs, populate));
+        return level;
+    }
+
+    protected static Vector3 ScreenOf(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
+
+    /// <summary>Press on the zombie's handle, drag over the floor through the points, release.</summary>
+    protected static void Drag(GameObject zombie, params Vector3[] floorPoints)
+    {
+        Vector3 at = zombie.transform.Find("zombieHandle").position;
+        EngineHost.SetMouse(ScreenOf(at), true);
+        EngineHost.Step();
+        at.y = 0f;
+        foreach (Vector3 point in floorPoints)
+        {
+            int steps = Math.Max(1, (int)Math.Ceiling(Vector3.Distance(at, point) / 0.5f));
+            for (int i = 1; i <= steps; i++)
+            {
+                EngineHost.SetMouse(ScreenOf(Vector3.Lerp(at, point, (float)i / steps)), true);
+                EngineHost.Step();
+            }
+            at = point;
+        }
+        EngineHost.SetMouse(ScreenOf(at), false);
+        EngineHost.Step();
+    }
+
+    /// <summary>Press and release on the zombie's handle within a frame: a tap.</summary>
+    protected static void Tap(GameObject zombie)
+    {
+        Vector3 at = ScreenOf(zombie.transform.Find("zombieHandle").position);
+        EngineHost.SetMouse(at, true);
+        EngineHost.Step();
+        EngineHost.SetMouse(at, false);
+        EngineHost.Step();
+    }
+
+    /// <summary>A click as NGUI's UICamera sends it.</summary>
+    protected static void Click(GameObject button) { button.SendMessage("OnClick"); }
+
+    protected static void Click(string objectName)
+    {
+        GameObject button = GameObject.Find(objectName);
+        Assert.True(button != null, objectName + " is not active");
+        Click(button);
+    }
+
+    protected static string LabelText(string objectName) { return GameObject.Find(objectName).GetComponent<UILabel>().text; }
+
+    protected static T Private<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+    }
+
+    protected static List<GameObject> Named(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToList();
+    }
+}
