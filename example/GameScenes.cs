@@ -233,7 +233,7 @@ public sealed class Prefabs
 /// <summary>A level scene's main objects, handed to the populate callback that places its actors.</summary>
 public sealed class Level
 {
-    public GameObject camera, sceneManagerObject, zombieContainer, humanContainer, pause, invulnerableButton, pauseButton, coinsLabel;
+    public GameObject camera, sceneManagerObject, pathInput, zombieContainer, humanContainer, pause, invulnerableButton, pauseButton, coinsLabel;
     public GameObject[] hudBrains;
     public Prefabs prefabs;
 
@@ -378,7 +378,8 @@ public static class Scenes
         var floor = new GameObject("Floor") { layer = Layer("floor") };
         floor.transform.position = new Vector3(0, -0.5f, 0);
         floor.AddComponent<BoxCollider>().size = new Vector3(60, 1, 60);
-        new GameObject("PathInputManager").AddComponent<PathInputManager>();
+        level.pathInput = new GameObject("PathInputManager");
+        level.pathInput.AddComponent<PathInputManager>();
         var watcher = new GameObject("zombie_watcher").AddComponent<zombieWatcher>();
         watcher.zombie_apocalypse_prefab = prefabs.zombieApocalypse;
 

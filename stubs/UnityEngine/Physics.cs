@@ -107,7 +107,7 @@ namespace UnityEngine
             Shape me = GetShape();
             foreach (Collider other in Physics.AllColliders())
             {
-                if (other == this || other.isTrigger || other.transform.root == transform.root) continue;
+                if (other.isTrigger || other.transform.IsChildOf(transform)) continue;
                 if (Physics.GetIgnoreLayerCollision(gameObject.layer, other.gameObject.layer)) continue;
                 if (Shape.Distance(me, other.GetShape()) > skinWidth) continue;
                 var hit = new ControllerColliderHit(this, other, motion);
@@ -391,7 +391,8 @@ namespace UnityEngine
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    if (a.transform.root == b.transform.root || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
+                    if (a.transform.IsChildOf(b.transform) || b.transform.IsChildOf(a.transform)) continue;
+                    if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
                     if (!Reports(a, b) || Shape.Distance(a.GetShape(), b.GetShape()) > 0f) continue;
                     var pair = Tuple.Create(a, b);
                     now.Add(pair);
