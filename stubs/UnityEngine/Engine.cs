@@ -572,8 +572,10 @@ namespace UnityEngine
                 _loadDepth--;
                 if (_loadDepth == 0)
                 {
-                    foreach (MonoBehaviour mb in _pendingAwake.ToArray()) AwakeAndEnable(mb);
+                    // An object deactivated by an earlier Awake wakes only when it is activated.
+                    MonoBehaviour[] pending = _pendingAwake.ToArray();
                     _pendingAwake.Clear();
+                    foreach (MonoBehaviour mb in pending) if (mb.gameObject.activeInHierarchy) AwakeAndEnable(mb);
                 }
             }
         }
