@@ -449,7 +449,7 @@ public static class Scenes
         card.headerLabel = Widget<UILabel>(card.DialogRoot, "Header");
         card.zombieNameLabel = Widget<UILabel>(card.DialogRoot, "Name");
         card.bodyTextLabel = Widget<UILabel>(card.DialogRoot, "Body");
-        card.zombieRoot = Child(info, "Zombies", Vector3.zero);
+        card.zombieRoot = card.ZombieObjectsCamera;
         card.zombieCreeper = Child(card.zombieRoot, "Creeper", Vector3.zero);
         card.zombieChunker = Child(card.zombieRoot, "Chunker", Vector3.zero);
         card.zombieScreamer = Child(card.zombieRoot, "Screamer", Vector3.zero);
