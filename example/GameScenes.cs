@@ -37,7 +37,12 @@ public sealed class Prefabs
         invulnerableFX = EngineHost.Prefab("FX_Invulnerable");
         herderFlag = EngineHost.Prefab("HerderFlag");
         towerGhost = EngineHost.Prefab("TowerGhost");
-        guiTimer = EngineHost.Prefab("GUITimer", go => go.AddComponent<GUITimer>().background = new Texture2D(64, 64));
+        guiTimer = EngineHost.Prefab("GUITimer", go =>
+        {
+            GUITimer timer = go.AddComponent<GUITimer>();
+            timer.background = new Texture2D(64, 64);
+            timer.fullRightHalf = timer.emptyRightHalf = new Texture2D(32, 64);
+        });
         rigidBodyWeapon = EngineHost.Prefab("DroppedGun", go => { go.AddComponent<Rigidbody>(); go.AddComponent<BoxCollider>(); });
         zombieApocalypse = EngineHost.Prefab("zombie_apocalypse", go => go.AddComponent<zombieApocalypse>());
         destMarker = EngineHost.Prefab("DestMarker", go =>

@@ -401,8 +401,15 @@ public class FrontEndTests : GameTest
         FlurryManager.HideFlurryAd();
         EngineHost.PauseApplication(false);
 
-        ads.SendMessage("ProcessAuthentication", true);
-        Assert.Equal(1, PlayerPrefs.GetInt("EnabledGameCenter"));
+        try
+        {
+            ads.SendMessage("ProcessAuthentication", true);
+            Assert.Equal(1, PlayerPrefs.GetInt("EnabledGameCenter"));
+        }
+        finally
+        {
+            AchievementManager.SetUserID("default");
+        }
         Assert.DoesNotContain(EngineHost.Logs, l => l.type != LogType.Log);
     }
 }
