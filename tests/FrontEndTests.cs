@@ -13,14 +13,6 @@ using Xunit;
 /// <summary>Jobs 20-24 and 27: settings, splash sequence, daily bonus, keypad lock, web data, ads and analytics.</summary>
 public class FrontEndTests : GameTest
 {
-    private Menu _menu;
-
-    private Menu LoadMenu()
-    {
-        Load(SceneManager.MainMenuName, () => _menu = MenuScene.Build(prefabs));
-        return _menu;
-    }
-
     private static Hashtable ConfigFile() { return File.ReadAllText(SavedFile("config.ini")).hashtableFromJson(); }
 
     private static string Sprite(string name) { return GameObject.Find(name).GetComponent<UISprite>().spriteName; }
@@ -29,12 +21,12 @@ public class FrontEndTests : GameTest
     public void TheOptionsDialogWritesSoundAndFullscreenToTheConfigFileOnClose()
     {
         LoadMenu();
-        AudioSource music = _menu.sceneManager.GetComponent<AudioSource>();
+        AudioSource music = menu.sceneManager.GetComponent<AudioSource>();
         Assert.Equal("sfx_on", Sprite("SfxBox"));
         Assert.Equal("fullscreen_on", Sprite("FullscreenBox"));
         Click("OptionsButton");
         Assert.True(GameObject.Find("ConfigOverlay") != null);
-        Assert.True(_menu.config.animation.IsPlaying("Config_in"));
+        Assert.True(menu.config.animation.IsPlaying("Config_in"));
 
         Click("ConfigSound");
         Click("ConfigFullscreen");
@@ -52,7 +44,7 @@ public class FrontEndTests : GameTest
 
         QuitAndRelaunch();
         LoadMenu();
-        Assert.Equal(0f, _menu.sceneManager.GetComponent<AudioSource>().volume);
+        Assert.Equal(0f, menu.sceneManager.GetComponent<AudioSource>().volume);
         Assert.Equal("sfx_off", Sprite("SfxBox"));
         Assert.Equal("fullscreen_off", Sprite("FullscreenBox"));
     }
@@ -74,7 +66,7 @@ public class FrontEndTests : GameTest
     public void TheMainMenuSoundToggleTurnsSoundOffAndBackOn()
     {
         LoadMenu();
-        AudioSource music = _menu.sceneManager.GetComponent<AudioSource>();
+        AudioSource music = menu.sceneManager.GetComponent<AudioSource>();
         Click("ToggleSoundVolumeButton");
         Assert.Equal("Settings_SoundOff.png", Sprite("SoundIcon"));
         Assert.Equal(0f, music.volume);
@@ -93,9 +85,9 @@ public class FrontEndTests : GameTest
         SaveData.SetString("twitterURL", "http://example.invalid/saved");
         LoadMenu();
         Click("SocialButton");
-        Assert.True(_menu.options.animation.IsPlaying("Social_Open"));
+        Assert.True(menu.options.animation.IsPlaying("Social_Open"));
         Click("FacebookButton");
-        Assert.True(_menu.options.animation.IsPlaying("Social_Close"));
+        Assert.True(menu.options.animation.IsPlaying("Social_Close"));
         Click("SocialButton");
         Click("TwitterButton");
         Assert.Equal(new[] { "http://social.example/gamepage", "http://example.invalid/saved" }, EngineHost.OpenedURLs);
@@ -369,7 +361,7 @@ public class FrontEndTests : GameTest
         Click("MoreGamesButton");
         Assert.True(GameObject.Find("GameInfo0") == null);
 
-        GameInfoPanel panel = _menu.moreGames.GetComponent<MoreLORVEVIKGames>().gameInfoDisplay[1];
+        GameInfoPanel panel = menu.moreGames.GetComponent<MoreLORVEVIKGames>().gameInfoDisplay[1];
         panel.description.text = "Another game";
         panel.clickURL = "http://games.example/another";
         Click("MoreGamesButton");
@@ -391,7 +383,7 @@ public class FrontEndTests : GameTest
         Assert.False(ads.ShowOfferwall());
         Assert.False(ads.ShowFeaturedApp());
         AdNetworkPluginManager.HideAd();
-        Assert.False(_menu.store.buttonEarnBrains.activeSelf);
+        Assert.False(menu.store.buttonEarnBrains.activeSelf);
 
         Assert.NotNull(GameObject.Find("FlurryManager"));
         FlurryManager.ReportEvent("Checked");

@@ -91,6 +91,14 @@ public abstract class GameTest : IDisposable
         Assert.True(EngineHost.StepUntil(() => _levelsStarted > before, 120), "LevelStarted was not raised for " + name);
     }
 
+    protected Menu menu;
+
+    protected Menu LoadMenu()
+    {
+        Load(SceneManager.MainMenuName, () => menu = MenuScene.Build(prefabs));
+        return menu;
+    }
+
     protected Level LoadLevel(Action<Level> populate, string name = "Level01")
     {
         Level level = null;
@@ -142,11 +150,6 @@ public abstract class GameTest : IDisposable
     }
 
     protected static string LabelText(string objectName) { return GameObject.Find(objectName).GetComponent<UILabel>().text; }
-
-    protected static T Private<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-    }
 
     protected static List<GameObject> Named(string name)
     {

@@ -66,6 +66,7 @@ public class HumanTests : GameTest
         Assert.Equal(6, Shooter.ammoCount);
         Assert.False(_human.GetComponent<Guard>().enabled);
         Assert.True(EngineHost.StepUntil(() => Shooter.ammoCount < 6, 90));
+        Assert.True(_human.transform.Find("model").animation.IsPlaying("fire"));
         Assert.True(Vector3.Angle(_human.transform.forward, new Vector3(-4, 0, 0.5f)) < 45f);
     }
 

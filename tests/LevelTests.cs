@@ -20,6 +20,7 @@ public class LevelTests : GameTest
 
         PathFollower follower = _zombie.GetComponent<PathFollower>();
         Assert.True(follower.hasPath);
+        Assert.True(_zombie.transform.Find("model").animation.IsPlaying("walk"));
         Assert.NotNull(follower.destMarker);
         Assert.Equal(_zombie, follower.destMarker.GetComponent<DestinationObject>().objectOnPath);
         Vector3[] drawn = PathLine().points3;
@@ -85,6 +86,7 @@ public class LevelTests : GameTest
         Tap(_zombie);
         float x = _zombie.transform.position.x;
         Assert.Equal(1, bonks);
+        Assert.True(_zombie.transform.Find("model").animation.IsPlaying("bonk"));
         Assert.False(_zombie.GetComponent<Walker>().enabled);
         Assert.Equal(3, Named("FX_Stars(Clone)").Single().transform.childCount);
         EngineHost.StepSeconds(2.5f);

@@ -5,14 +5,6 @@ using Xunit;
 /// <summary>Jobs 14-17: district select, level page and loading, store, dressing room.</summary>
 public class MenuTests : GameTest
 {
-    private Menu _menu;
-
-    private Menu LoadMenu()
-    {
-        Load(SceneManager.MainMenuName, () => _menu = MenuScene.Build(prefabs));
-        return _menu;
-    }
-
     private static void BuyButton(StoreItemDisplayHelper slot) { Click(slot.transform.Find("Buy/BuyButton").gameObject); }
 
     private static void SetDistrictBrains(int district, int total)
@@ -26,43 +18,43 @@ public class MenuTests : GameTest
     {
         LoadMenu();
         Click("PlayButton_bgrd");
-        Assert.Equal("0/90", _menu.districtSelect.totalAllBrains.text);
-        Assert.Equal("DISTRICT_02", _menu.districts[1].districtLabel.text);
-        Assert.False(_menu.districts[0].lockChains.enabled);
-        Assert.True(_menu.districts[1].lockChains.enabled);
+        Assert.Equal("0/90", menu.districtSelect.totalAllBrains.text);
+        Assert.Equal("DISTRICT_02", menu.districts[1].districtLabel.text);
+        Assert.False(menu.districts[0].lockChains.enabled);
+        Assert.True(menu.districts[1].lockChains.enabled);
 
         SetDistrictBrains(1, 19);
         StartScene(SceneManager.MainMenuName);
-        Click(_menu.districts[1].transform.Find("Select").gameObject);
+        Click(menu.districts[1].transform.Find("Select").gameObject);
         EngineHost.Step();
-        Assert.True(_menu.districts[1].Locked);
-        Assert.Equal(Language.Get("KEY_DISTRICT_MINBRAINS"), _menu.popup.textLabel.text);
-        Assert.False(_menu.districts[1].animation.isPlaying);
+        Assert.True(menu.districts[1].Locked);
+        Assert.Equal(Language.Get("KEY_DISTRICT_MINBRAINS"), menu.popup.textLabel.text);
+        Assert.False(menu.districts[1].animation.isPlaying);
 
         SetDistrictBrains(1, 20);
         StartScene(SceneManager.MainMenuName);
         Click("PlayButton_bgrd");
-        Assert.Equal("20/90", _menu.districtSelect.totalAllBrains.text);
-        Assert.Equal("20/30", _menu.districts[0].brainCounter.text);
-        Assert.False(_menu.districts[1].lockChains.enabled);
-        Assert.True(_menu.districts[2].lockChains.enabled);
-        Click(_menu.districts[1].transform.Find("Select").gameObject);
+        Assert.Equal("20/90", menu.districtSelect.totalAllBrains.text);
+        Assert.Equal("20/30", menu.districts[0].brainCounter.text);
+        Assert.False(menu.districts[1].lockChains.enabled);
+        Assert.True(menu.districts[2].lockChains.enabled);
+        Click(menu.districts[1].transform.Find("Select").gameObject);
         EngineHost.Step();
-        Assert.Equal("District 2", _menu.levelPage.header.text);
-        Assert.True(_menu.districts[1].animation.IsPlaying("district_open"));
+        Assert.Equal("District 2", menu.levelPage.header.text);
+        Assert.True(menu.districts[1].animation.IsPlaying("district_open"));
     }
 
     [Fact]
     public void GoingToTheMenuFromALevelOpensDistrictSelect()
     {
         LoadLevel(null);
-        EngineHost.RegisterScene(SceneManager.MainMenuName, () => _menu = MenuScene.Build(prefabs));
+        EngineHost.RegisterScene(SceneManager.MainMenuName, () => menu = MenuScene.Build(prefabs));
         PrefManager.getInstance().levelBrainsCollected[4] = 3;
         Click("Pause_button");
         Click("Pause_button_menu");
         Assert.True(EngineHost.StepUntil(() => Application.loadedLevelName == SceneManager.MainMenuName && LevelsStarted == 2, 120));
         Assert.False(PrefManager.getInstance().gotoDistSelect);
-        Assert.Equal("3/90", _menu.districtSelect.totalAllBrains.text);
+        Assert.Equal("3/90", menu.districtSelect.totalAllBrains.text);
     }
 
     [Fact]
@@ -74,15 +66,15 @@ public class MenuTests : GameTest
         SetDistrictBrains(1, 20);
         prefs.levelComplete[12] = true;
         prefs.levelBrainsCollected[12] = 2;
-        _menu.levelPage.SetupStage(2);
+        menu.levelPage.SetupStage(2);
 
-        Assert.Equal("District 2", _menu.levelPage.header.text);
-        Assert.Equal("2/30", _menu.levelPage.brainsCounter.text);
-        GameObject slot = _menu.levelPage.slots[2];
+        Assert.Equal("District 2", menu.levelPage.header.text);
+        Assert.Equal("2/30", menu.levelPage.brainsCounter.text);
+        GameObject slot = menu.levelPage.slots[2];
         Assert.Equal("2-3", slot.transform.Find("Text_LevelNumber").GetComponent<UILabel>().text);
         Assert.Equal(new[] { true, true, false }, new[] { "slot_brain01", "slot_brain02", "slot_brain03" }.Select(b => slot.transform.Find(b).gameObject.activeSelf));
         Assert.Equal("Level13", slot.GetComponent<LevelSlotHelper>().targetScene);
-        Assert.True(_menu.levelPage.unlockText.activeSelf);
+        Assert.True(menu.levelPage.unlockText.activeSelf);
 
         Click(slot);
         EngineHost.StepSeconds(0.7f);
@@ -104,23 +96,23 @@ public class MenuTests : GameTest
         StoreManager.itemPurchaseSuccess += id => bought = id;
         LoadMenu();
         PrefManager prefs = PrefManager.getInstance();
-        StoreItemDisplayHelper[] slots = _menu.powerupSlots;
+        StoreItemDisplayHelper[] slots = menu.powerupSlots;
         Assert.Equal(new[] { "KEY_ITEM_INVINCIBLE", "KEY_ITEM_PARTYHAT", "KEY_ITEM_CROWN" }, slots.Select(s => s.title.text));
         Assert.Equal("100", slots[0].cost.text);
-        Assert.False(_menu.store.levelSlotsHeader.activeSelf);
-        Assert.False(_menu.store.currencySlotsHeader.activeSelf);
-        Assert.False(_menu.store.currencySlots[0].gameObject.activeSelf);
+        Assert.False(menu.store.levelSlotsHeader.activeSelf);
+        Assert.False(menu.store.currencySlotsHeader.activeSelf);
+        Assert.False(menu.store.currencySlots[0].gameObject.activeSelf);
 
         BuyButton(slots[0]);
         Assert.Null(bought);
-        Assert.Equal(Language.Get("KEY_NEEDMOREFUNDS_BFG"), _menu.popup.textLabel.text);
+        Assert.Equal(Language.Get("KEY_NEEDMOREFUNDS_BFG"), menu.popup.textLabel.text);
         Click("PopupOk");
 
         prefs.playerCoins = 150;
         BuyButton(slots[0]);
         Assert.Equal("invincible1", bought);
         Assert.Equal(50, prefs.playerCoins);
-        Assert.Equal("50", _menu.store.displayCoins.text);
+        Assert.Equal("50", menu.store.displayCoins.text);
         Assert.Equal("invincible1:1", prefs.purchasedItems);
         Assert.True(slots[0].counterRoot.activeSelf);
         Assert.Equal("1", slots[0].counter.text);
@@ -131,11 +123,11 @@ public class MenuTests : GameTest
         Assert.False(slots[1].gameObject.activeSelf);
         Assert.Equal(slots[0].transform.localPosition.y - 80, slots[2].transform.localPosition.y);
 
-        Transform panel = _menu.store.scrollablePanel.transform;
+        Transform panel = menu.store.scrollablePanel.transform;
         panel.localPosition = new Vector3(0, 300, 0);
-        _menu.store.ScrollToPowerupsLabel(0.2f);
+        menu.store.ScrollToPowerupsLabel(0.2f);
         EngineHost.StepSeconds(0.25f);
-        Assert.Equal(new Vector3(0, 100 - _menu.store.powerupSlotsHeader.transform.localPosition.y - 50, 0), panel.localPosition);
+        Assert.Equal(new Vector3(0, 100 - menu.store.powerupSlotsHeader.transform.localPosition.y - 50, 0), panel.localPosition);
     }
 
     [Fact]
@@ -143,32 +135,32 @@ public class MenuTests : GameTest
     {
         LoadMenu();
         PrefManager prefs = PrefManager.getInstance();
-        GameObject creeperModel = _menu.dressingModels[0];
+        GameObject creeperModel = menu.dressingModels[0];
         Assert.True(creeperModel.activeSelf);
-        Assert.False(_menu.dressingModels[1].activeSelf);
-        Assert.False(_menu.dressing.leftArrow.activeSelf);
-        DressingSlotHelper crownSlot = _menu.dressingSlots[1].GetComponent<DressingSlotHelper>();
+        Assert.False(menu.dressingModels[1].activeSelf);
+        Assert.False(menu.dressing.leftArrow.activeSelf);
+        DressingSlotHelper crownSlot = menu.dressingSlots[1].GetComponent<DressingSlotHelper>();
         Assert.Equal("hat_crown_off", crownSlot.ItemSprite.GetComponent<UISprite>().spriteName);
 
         Click(crownSlot.gameObject);
         Assert.False(crownSlot.Highlight.activeSelf);
         prefs.playerCoins = 80;
-        BuyButton(_menu.powerupSlots[2]);
+        BuyButton(menu.powerupSlots[2]);
         Assert.Equal("hat_crown_on", crownSlot.ItemSprite.GetComponent<UISprite>().spriteName);
         Click(crownSlot.gameObject);
         Assert.True(crownSlot.Highlight.activeSelf);
-        Assert.Equal("Crown", _menu.dressing.itemHeader.text);
+        Assert.Equal("Crown", menu.dressing.itemHeader.text);
         Assert.Equal("Creeper:hat_crown", prefs.equippedItems);
         Assert.NotNull(creeperModel.transform.Find("model/Bip01 Head/hat_crown(Clone)"));
 
         prefs.levelComplete[10] = true;
         StartScene(SceneManager.MainMenuName);
-        Assert.True(_menu.dressing.rightArrow.activeSelf);
-        if (!_menu.dressingModels[0].activeSelf) Click(_menu.dressing.rightArrow);
-        Assert.NotNull(_menu.dressingModels[0].transform.Find("model/Bip01 Head/hat_crown(Clone)"));
-        Click(_menu.dressing.rightArrow);
-        Assert.True(_menu.dressingModels[1].activeSelf);
-        Assert.False(_menu.dressingModels[0].activeSelf);
+        Assert.True(menu.dressing.rightArrow.activeSelf);
+        if (!menu.dressingModels[0].activeSelf) Click(menu.dressing.rightArrow);
+        Assert.NotNull(menu.dressingModels[0].transform.Find("model/Bip01 Head/hat_crown(Clone)"));
+        Click(menu.dressing.rightArrow);
+        Assert.True(menu.dressingModels[1].activeSelf);
+        Assert.False(menu.dressingModels[0].activeSelf);
         for (int i = 0; i < 3; i++) Click("Back");
         Assert.Equal(3, SaveData.GetInt("DressingRoomCount"));
 

@@ -74,12 +74,7 @@ namespace UnityEngine
         public float radius = 0.5f;
         public float height = 2f;
 
-        internal override Shape GetShape()
-        {
-            Vector3 s = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
-            return Shape.Capsule(transform.TransformPoint(center), r, Math.Max(0f, height * Math.Abs(s.y) * 0.5f - r));
-        }
+        internal override Shape GetShape() { return Shape.Upright(transform, center, radius, height); }
     }
 
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -91,12 +86,7 @@ namespace UnityEngine
         public float height = 2f;
         public float skinWidth = 0.08f;
 
-        internal override Shape GetShape()
-        {
-            Vector3 s = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
-            return Shape.Capsule(transform.TransformPoint(center), r, Math.Max(0f, height * Math.Abs(s.y) * 0.5f - r));
-        }
+        internal override Shape GetShape() { return Shape.Upright(transform, center, radius, height); }
 
         /// <summary>Moves the transform, then reports every other solid collider it touches through
         /// OnControllerColliderHit on the mover.</summary>
@@ -188,6 +178,14 @@ namespace UnityEngine
         public static Shape Capsule(Vector3 center, float radius, float halfSegment)
         {
             return new Shape { c = center, r = radius, ylo = center.y - halfSegment, yhi = center.y + halfSegment };
+        }
+
+        /// <summary>An upright capsule collider or controller in world space.</summary>
+        public static Shape Upright(Transform t, Vector3 center, float radius, float height)
+        {
+            Vector3 s = t.lossyScale;
+            float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
+            return Capsule(t.TransformPoint(center), r, Math.Max(0f, height * Math.Abs(s.y) * 0.5f - r));
         }
 
         private static float Gap(float alo, float ahi, float blo, float bhi) { return Math.Max(0f, Math.Max(alo - bhi, blo - ahi)); }
