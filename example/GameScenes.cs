@@ -11,7 +11,7 @@ public sealed class Prefabs
     public GameObject tweakables, prefabManager, zombieApocalypse;
     public GameObject creeper, chunker, hammer, herder, lunger, lurker, screamer, human, tower, towerGhost;
     public GameObject destMarker, effect, bonkFX, starFX, starDropFX, baitTimer, invulnerableFX, herderFlag, guiTimer;
-    public GameObject ammo2, ammo4x, ammo6, rigidBodyWeapon;
+    public GameObject ammo2, ammo4x, ammo6;
     public readonly List<GameObject> hats = new List<GameObject>();
     public AudioClip sound;
 
@@ -43,7 +43,6 @@ public sealed class Prefabs
             timer.background = new Texture2D(64, 64);
             timer.fullRightHalf = timer.emptyRightHalf = new Texture2D(32, 64);
         });
-        rigidBodyWeapon = EngineHost.Prefab("DroppedGun", go => { go.AddComponent<Rigidbody>(); go.AddComponent<BoxCollider>(); });
         zombieApocalypse = EngineHost.Prefab("zombie_apocalypse", go => go.AddComponent<zombieApocalypse>());
         destMarker = EngineHost.Prefab("DestMarker", go =>
         {

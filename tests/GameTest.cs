@@ -68,7 +68,6 @@ public abstract class GameTest : IDisposable
     {
         Application.Quit();
         EngineHost.Reset();
-        EngineHost.EchoLogs = false;
         Relaunch();
     }
 

@@ -68,12 +68,9 @@ public class UITable : MonoBehaviour
     }
 }
 
-/// <summary>Lays the active children out in cells, in order, when asked.</summary>
+/// <summary>Lays the active children out in rows of cells, in order, when asked.</summary>
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
     public int maxPerLine;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
@@ -94,9 +91,7 @@ public class UIGrid : MonoBehaviour
         foreach (Transform child in transform)
         {
             if (!child.gameObject.activeSelf) continue;
-            child.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(cellWidth * x, -cellHeight * y, child.localPosition.z)
-                : new Vector3(cellWidth * y, -cellHeight * x, child.localPosition.z);
+            child.localPosition = new Vector3(cellWidth * x, -cellHeight * y, child.localPosition.z);
             if (++x >= maxPerLine && maxPerLine > 0) { x = 0; y++; }
         }
     }

@@ -17,9 +17,6 @@ public class VectorLine
     public float textureScale = 1f;
     public float textureOffset;
 
-    /// <summary>The points as of the last DrawLine.</summary>
-    public Vector3[] drawnPoints = new Vector3[0];
-
     public VectorLine(string name, Vector3[] points, Color color, Material material, float width, LineType lineType)
     {
         this.name = name;
@@ -39,7 +36,8 @@ public static class Vector
     /// <summary>Every line made and not destroyed, so a run can read what was drawn.</summary>
     public static readonly List<VectorLine> lines = new List<VectorLine>();
 
-    public static void DrawLine(VectorLine line) { line.drawnPoints = (Vector3[])line.points3.Clone(); }
+    /// <summary>A renderer's work: nothing is drawn.</summary>
+    public static void DrawLine(VectorLine line) { }
 
     /// <summary>Sets the caller's reference to null.</summary>
     public static void DestroyLine(ref VectorLine line)

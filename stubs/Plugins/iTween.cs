@@ -108,7 +108,6 @@ public class iTween : MonoBehaviour
 
     private static Vector3 Amount(Hashtable args)
     {
-        if (Get(args, "amount") is Vector3 v) return v;
         Func<string, float> axis = k => Get(args, k) != null ? Convert.ToSingle(Get(args, k)) : 0f;
         return new Vector3(axis("x"), axis("y"), axis("z"));
     }

@@ -47,8 +47,6 @@ namespace UnityEngine
 
         public AnimationClip GetClip(string name) { return this[name]?.clip; }
 
-        public int GetClipCount() { return _states.Count; }
-
         public bool isPlaying { get { return _states.Any(s => s.enabled); } }
 
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
@@ -80,7 +78,6 @@ namespace UnityEngine
         }
 
         public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
-        public void Rewind() { foreach (AnimationState s in _states) s.time = 0f; }
         public void Stop() { foreach (AnimationState s in _states) { s.enabled = false; s.time = 0f; } _queued.Clear(); }
 
         public IEnumerator GetEnumerator() { return _states.ToList().GetEnumerator(); }
@@ -131,7 +128,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         private bool _playing;
         private float _startTime;
 

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return time; } }
 
         internal static void Advance()
         {
@@ -51,7 +50,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return _up[button]; }
         public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
         public static int touchCount { get { return touchList.Length; } }
-        public static Touch GetTouch(int index) { return touchList[index]; }
 
         internal static void BeginFrame()
         {
@@ -75,7 +73,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     public static class Screen

@@ -100,9 +100,6 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
 
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

@@ -324,11 +324,6 @@ namespace UnityEngine
             _invokes.RemoveAll(i => i.owner == (object)owner && (name == null || i.name == name));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            return _invokes.Any(i => i.owner == (object)owner && i.name == name);
-        }
-
         /// <summary>Invokes run on disabled behaviours too, never on destroyed ones.</summary>
         private static void RunInvokes()
         {

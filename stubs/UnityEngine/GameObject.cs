@@ -156,8 +156,6 @@ namespace UnityEngine
             return FindGameObjectsWithTag(tag).FirstOrDefault();
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.objects.Where(go => go.activeInHierarchy && go.CompareTag(tag)).ToArray();

@@ -122,7 +122,6 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public bool isKinematic;
-        public bool useGravity = true;
     }
 
     public class ControllerColliderHit
@@ -132,7 +131,6 @@ namespace UnityEngine
             this.controller = controller;
             this.collider = collider;
             moveDirection = motion.normalized;
-            moveLength = motion.magnitude;
             point = collider.transform.position;
         }
 
@@ -143,7 +141,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Vector3 point { get; private set; }
         public Vector3 moveDirection { get; private set; }
-        public float moveLength { get; private set; }
     }
 
     public class Collision
@@ -356,11 +353,6 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = ~(1 << 2))
         {
             return Raycast(ray, out RaycastHit _, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = ~(1 << 2))
-        {
-            return Raycast(new Ray(origin, direction), out RaycastHit _, maxDistance, layerMask);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = ~(1 << 2))

@@ -14,8 +14,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public Rect rect = new Rect(0, 0, 1, 1);
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main
@@ -250,8 +248,6 @@ namespace UnityEngine
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
         public static void EndScrollView() { }
         public static string TextArea(Rect position, string text) { return text; }
-        public static void Label(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
     }
 
     public static class GUILayout

@@ -108,8 +108,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 translation) { position += rotation * translation; }
-
         /// <summary>Enumerates a copy of the direct children, so the loop body may reparent or destroy them.</summary>
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
