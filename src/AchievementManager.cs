@@ -140,8 +140,8 @@ public class AchievementManager : MonoBehaviour
 
         _currentLevelConvertedHumans = 0;
 
-        // When sitidle1 is still earnable this flag is true, and Update returns at once.
-        _bTimerAchievement = CheckAchievement("sitidle1");
+        // The flag is true once sitidle1 is earned, and Update then returns at once.
+        _bTimerAchievement = !CheckAchievement("sitidle1");
     }
 
     void OnHarveyBreakObject(string otherObject)
@@ -299,10 +299,11 @@ public class AchievementManager : MonoBehaviour
         if (_sceneMgr == null || _bTimerAchievement)
             return;
 
-        // Only a level time above 180 s with no humans converted sets the flag; the main menu is
+        // Only a level time above 180 s with no humans converted awards it; the main menu is
         // excluded.
         if( _currentLevelConvertedHumans == 0 && _sceneMgr.GetLevelTime() > 180 && (PrefManager.currentLevel != SceneManager.MainMenuName) )
         {
+            CheckAndAddAchievement("sitidle1");
             _bTimerAchievement = true;
         }
     }

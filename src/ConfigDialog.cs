@@ -61,6 +61,10 @@ public class ConfigDialog : MonoBehaviour
 
     public void Show()
     {
+        // The main menu's sound toggle may have changed the saved flag since Start.
+        _sfx = SaveData.GetInt("soundenabled", 1, true) == 1;
+        sfxCheckbox.spriteName = _sfx ? sfxOn : sfxOff;
+        sfxCheckbox.MakePixelPerfect();
         _anim.Play(animIn);
         overlayBackground.gameObject.active = true;
     }

@@ -56,6 +56,8 @@ public class Guard : MonoBehaviour
 	/// </summary>
 	public virtual void PathFollowerMoveComplete()
 	{
+		if ( patrolSequence.Length == 0 ) { return; }
+		
 		// Re-enabling resumes DoGuard, which skips its work while the guard is disabled.
 		enabled = true;
 		

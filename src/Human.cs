@@ -148,10 +148,10 @@ public class Human : MonoBehaviour {
     }
 
     /// <summary>
-    /// While a Guard is present, the patrol route is not restarted here.
+    /// While a Guard with guard points is present, the patrol route is not restarted here.
     /// </summary>
     public virtual void PathFollowerMoveComplete() {
-        if (GetComponent<Guard>()) {
+        if (GetComponent<Guard>().patrolSequence.Length > 0) {
             return;
         }
         GetComponent<PathFollower>().SetPath(patrolPath.nodes.ToArray(), false);

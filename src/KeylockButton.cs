@@ -22,9 +22,9 @@ public class KeylockButton : MonoBehaviour {
 	{
 		if (clicked == false)
 		{
-			rootTarget.SendMessage ("ButtonClick", keyToSend);
 			background.GetComponent<TweenScale>().enabled = true;
 			clicked = true;
+			rootTarget.SendMessage ("ButtonClick", keyToSend);
 		}
 	}
 	

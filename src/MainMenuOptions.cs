@@ -50,9 +50,6 @@ public class MainMenuOptions : MonoBehaviour
 
     void ToggleSoundVolume()
     {
-        // Toggling sound also opens the options dialog and flips optionsVisible.
-        OptionsClicked();
-
         bool bSoundEnabled = (SaveData.GetInt("soundenabled", 1, true) > 0);
 
         bSoundEnabled = !bSoundEnabled;
@@ -62,6 +59,10 @@ public class MainMenuOptions : MonoBehaviour
         soundIcon.spriteName = (bSoundEnabled) ? "Settings_SoundOn.png" : "Settings_SoundOff.png";
 
         SaveData.SetInt("soundenabled", (bSoundEnabled) ? 1 : 0, true);
+
+        // Toggling sound also opens the options dialog, which takes the flag saved above, and flips
+        // optionsVisible.
+        OptionsClicked();
 
         SceneManager sceneManager = (SceneManager)SceneManager.getSceneManager();
         sceneManager.GetComponent<AudioSource>().volume = (bSoundEnabled) ? 1.0f : 0.0f;

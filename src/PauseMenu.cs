@@ -296,7 +296,12 @@ public class PauseMenu : MonoBehaviour
 		// won-game parts back on.
 		Show ();
 		closeMenuObj.SetActiveRecursively(false);
-		highscoreBadge.active = false;
+		// A beaten high score is saved for this level and shows the badge.
+		highscoreBadge.active = mainScript.checkHighScore();
+		if (highscoreBadge.active)
+		{
+			mainScript.saveHighScore(Application.loadedLevel);
+		}
 		transform.FindChild("TotalBrainzRoot").gameObject.SetActiveRecursively(true);
 		nextLevelObj.SetActiveRecursively(true);
 		

@@ -7,6 +7,8 @@ public class PlayerInfo : MonoBehaviour {
 	public int SecretLargeBonus;
 	public int DaysToLargeBonus;
 	
+	int pendingBonus;
+	
 	
 	// Use this for initialization
 	void Start () 
@@ -56,14 +58,29 @@ public class PlayerInfo : MonoBehaviour {
 		
 				Debug.Log("Player total daily bonus of " + bonus);	
 		
-				int totalcoins = SaveData.GetInt("PlayerMoney", 0) + bonus;
-		
-				SaveData.SetInt("PlayerMoney", totalcoins);
+				// The player's coins are PrefManager's, which may still be reading the saved progress.
+				pendingBonus = bonus;
+				if (PrefManager.getInstance() != null)
+				{
+					PayBonus(PrefManager.getInstance(), null);
+				}
+				else
+				{
+					PrefManager.PrefsLoaded += PayBonus;
+				}
 			}
 		}
 	
 	}
 	
+	
+	void PayBonus(System.Object obj, System.EventArgs args)
+	{
+		PrefManager.PrefsLoaded -= PayBonus;
+		PrefManager prefs = PrefManager.getInstance();
+		prefs.playerCoins += pendingBonus;
+		prefs.WritePrefs();
+	}
 	
 	void SaveLastPlayTime()
 	{

@@ -49,10 +49,9 @@ public class PopupZombieInfo : MonoBehaviour
 			bodyTextLabel.text = Language.Get("KEY_CHARLIE_DESC_1") + "\n\n" + Language.Get("KEY_CHARLIE_DESC_2") + "\n\n" + Language.Get("KEY_CHARLIE_DESC_3") + "\n\n" + Language.Get("KEY_CHARLIE_DESC_4");
 			break;
 		case "Screamer":	
-			// Screamer and Lunger set no body text, so the previous type's description stays on
-			// screen.
 			_zombie = zombieScreamer;
 			zombieNameLabel.text = Language.Get("KEY_SALLY");
+			bodyTextLabel.text = Language.Get("KEY_SALLY_DESC_1") + "\n\n" + Language.Get("KEY_SALLY_DESC_2") + "\n\n" + Language.Get("KEY_SALLY_DESC_3") + "\n\n" + Language.Get("KEY_SALLY_DESC_4");
 			break;
 		case "Hammer":
 			_zombie = zombieHammer;
@@ -71,6 +70,7 @@ public class PopupZombieInfo : MonoBehaviour
 		case "Lunger":	
 			_zombie = zombieLunger;
 			zombieNameLabel.text = Language.Get("KEY_LEROY");
+			bodyTextLabel.text = Language.Get("KEY_LEROY_DESC_1") + "\n\n" + Language.Get("KEY_LEROY_DESC_2") + "\n\n" + Language.Get("KEY_LEROY_DESC_3") + "\n\n" + Language.Get("KEY_LEROY_DESC_4");
 			break;
 			
 		}

@@ -155,6 +155,7 @@ public abstract class Zombie : MonoBehaviour
 			{
 				zCounter.GetComponent<ZombieTypeCounter>().Refresh();	
 			}
+			return;
 		}
 		
 		switch(TweakableData.getTweakableData().zombieTapBehavior)

@@ -98,7 +98,7 @@ public class btnBasic : MonoBehaviour
 					{
 						zombieWatcher watcher_script = GameObject.Find ("zombie_watcher").GetComponent<zombieWatcher>();
 						GameObject pausedMenu = GameObject.Find ("Pause");
-						pausedMenu.GetComponent<PauseMenu>().ShowWonGame();
+						pausedMenu.GetComponent<PauseMenu>().Show();
 
 						// Swapping to texture 2 leaves texture 0, so this button ignores clicks
 						// afterwards.

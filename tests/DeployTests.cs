@@ -49,9 +49,6 @@ public class DeployTests : GameTest
     private Level PurchaseLevel()
     {
         prefabs.Tweaks.zombieDeployment = TweakableData.ZombieDeploymentType.PurchaseAndDeploy;
-        // Spawned patrol humans carry a Guard without guard points; at their path's end the Guard
-        // indexes its empty patrol sequence and logs this, as the game does.
-        ExpectError("at Guard.PathFollowerMoveComplete()");
         return SwipeLevel(l =>
         {
             l.sceneManager.availableMoney = 30;
@@ -72,7 +69,7 @@ public class DeployTests : GameTest
             grab.AddComponent<BoxCollider>().size = new Vector3(3, 1, 3);
             var home = new GameObject("Base") { tag = "Floor-Base" };
             home.transform.position = new Vector3(14, 0, 8);
-            l.sceneManager.patrolPaths = new[] { NewPath("Patrol", new Vector3(12, 0, 8), new Vector3(4, 0, 10)) };
+            l.sceneManager.patrolPaths = new[] { NewPath("Patrol", new Vector3(12, 0, 8), new Vector3(4, 0, 10), new Vector3(11, 0, 7)) };
             _towerPath = NewPath("TowerSpot", new Vector3(12, 0, 6), new Vector3(8, 0, 4));
             l.sceneManager.towerPaths = new[] { _towerPath };
         });
@@ -121,6 +118,12 @@ public class DeployTests : GameTest
         Assert.True(VectorXZ.Distance(spawned.position, new Vector3(14, 0, 8)) < 1f);
         Human human = spawned.GetComponent<Human>();
         Assert.True(human is TowerBuilder ? human.patrolPath == _towerPath : human.patrolPath.name == "Patrol");
+
+        // A patrol (its Guard has no guard points) walks its looped path again from its end.
+        Assert.True(EngineHost.StepUntil(() => level.humanContainer.GetComponentsInChildren<Human>().Any(h => !(h is TowerBuilder)), 3000));
+        Human patrol = level.humanContainer.GetComponentsInChildren<Human>().First(h => !(h is TowerBuilder));
+        Assert.True(EngineHost.StepUntil(() => VectorXZ.Distance(patrol.transform.position, new Vector3(11, 0, 7)) < 0.2f, 3000));
+        Assert.True(EngineHost.StepUntil(() => VectorXZ.Distance(patrol.transform.position, new Vector3(4, 0, 10)) < 0.2f, 3000));
     }
 
     [Fact]

@@ -72,11 +72,18 @@ public class FrontEndTests : GameTest
         Assert.Equal(0f, music.volume);
         Assert.Equal(0, SaveData.GetInt("soundenabled", 1, true));
         Assert.True(GameObject.Find("ConfigOverlay") != null);
+        Assert.Equal("sfx_off", Sprite("SfxBox"));
+        Click("ConfigClose");
+        Assert.Equal(0, ConfigFile().getInt("soundenabled"));
 
         Click("ToggleSoundVolumeButton");
         Assert.Equal("Settings_SoundOn.png", Sprite("SoundIcon"));
         Assert.Equal(1f, music.volume);
-        Assert.Equal(1, SaveData.GetInt("soundenabled", 0, true));
+        Click("ConfigClose");
+        QuitAndRelaunch();
+        LoadMenu();
+        Assert.Equal(1f, menu.sceneManager.GetComponent<AudioSource>().volume);
+        Assert.Equal("Settings_SoundOn.png", Sprite("SoundIcon"));
     }
 
     [Fact]
@@ -159,19 +166,6 @@ public class FrontEndTests : GameTest
         Assert.Equal(SceneManager.MainMenuName, Application.loadedLevelName);
     }
 
-    private static void LaunchWithPlayerInfo()
-    {
-        EngineHost.Build(() =>
-        {
-            PlayerInfo info = new GameObject("PlayerInfo").AddComponent<PlayerInfo>();
-            info.DailyBonus = 10;
-            info.CumulativeMultiplier = 0.5f;
-            info.SecretLargeBonus = 100;
-            info.DaysToLargeBonus = 4;
-        });
-        EngineHost.Step();
-    }
-
     private static void LastPlayed(int daysAgo, int streak)
     {
         DateTime day = DateTime.Now.AddDays(-daysAgo);
@@ -184,25 +178,29 @@ public class FrontEndTests : GameTest
     [Fact]
     public void TheNextDaysLaunchPaysAGrowingDailyBonus()
     {
-        LaunchWithPlayerInfo();
-        Assert.Equal(0, SaveData.GetInt("PlayerMoney"));
+        LoadMenu();
+        Assert.Equal("0", menu.store.displayCoins.text);
         Assert.Equal(DateTime.Now.Day, SaveData.GetInt("LastPlayedDay"));
-        LaunchWithPlayerInfo();
-        Assert.Equal(0, SaveData.GetInt("PlayerMoney"));
+        StartScene(SceneManager.MainMenuName);
+        Assert.Equal("0", menu.store.displayCoins.text);
 
+        // Launched on the next day: the menu's PlayerInfo starts before the progress is read.
+        QuitAndRelaunch();
         LastPlayed(1, 2);
-        LaunchWithPlayerInfo();
-        Assert.Equal(20, SaveData.GetInt("PlayerMoney"));
+        LoadMenu();
+        Assert.Equal("20", menu.store.displayCoins.text);
         Assert.Equal(3, SaveData.GetInt("NumContinuousPlayDays"));
 
+        // Back to the menu with the progress already read.
         LastPlayed(1, 3);
-        LaunchWithPlayerInfo();
-        Assert.Equal(20 + 25 + 100, SaveData.GetInt("PlayerMoney"));
+        StartScene(SceneManager.MainMenuName);
+        Assert.Equal("145", menu.store.displayCoins.text);
         Assert.Equal(0, SaveData.GetInt("NumContinuousPlayDays"));
 
+        QuitAndRelaunch();
         LastPlayed(3, 2);
-        LaunchWithPlayerInfo();
-        Assert.Equal(155, SaveData.GetInt("PlayerMoney"));
+        LoadMenu();
+        Assert.Equal("155", menu.store.displayCoins.text);
         Assert.Equal(1, SaveData.GetInt("NumContinuousPlayDays"));
     }
 
@@ -253,6 +251,12 @@ public class FrontEndTests : GameTest
         press(-1);
         Assert.False(keys[1].background.GetComponent<TweenScale>().enabled);
         Assert.Equal(new Vector3(80, 60, 1), keys[3].background.transform.localScale);
+        // The clear key works every time.
+        press(2);
+        press(1);
+        press(3);
+        press(-1);
+        Assert.False(keys[-1].background.GetComponent<TweenScale>().enabled);
         press(1);
         press(2);
         press(3);

@@ -103,13 +103,17 @@ public class LevelTests : GameTest
     [Fact]
     public void ATapWithAnotherTypeSelectedReplacesTheCreeper()
     {
+        int bonks = 0;
         Level level = LoadLevel(l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(2, 0, 3)));
         level.sceneManager.availableHammers = 1;
         level.sceneManager.setZombieType(Zombie.ZombieType.Hammer);
+        Zombie.ZombieBonk += z => bonks++;
 
         Tap(_zombie);
         EngineHost.Step();
         Assert.True(_zombie == null);
+        Assert.Equal(0, bonks);
+        Assert.Empty(Named("FX_Stars(Clone)"));
         GameObject hammer = level.zombieContainer.transform.GetChild(0).gameObject;
         Assert.NotNull(hammer.GetComponent<Hammer>());
         Assert.Equal(new Vector3(2, 0, 3), hammer.transform.position);
@@ -259,12 +263,13 @@ public class LevelTests : GameTest
     public void TheScoreCountsHumansBrainsAndSurvivorsAndKeepsTheHighScore()
     {
         GameObject human = null;
+        bool withBrain = true;
         Level level = LoadLevel(l =>
         {
             _zombie = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 0));
             l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 8));
             human = l.AddHuman(Human.WeaponType.Unarmed, new Vector3(6, 0, 0));
-            l.AddBaitBrain(new Vector3(-1, 0, 0));
+            if (withBrain) l.AddBaitBrain(new Vector3(-1, 0, 0));
         });
         Drag(_zombie, human.transform.position);
         Assert.True(EngineHost.StepUntil(() => PauseMenu.isPaused, 600));
@@ -274,16 +279,22 @@ public class LevelTests : GameTest
         Assert.Equal((500 + 1000) * (1 + 2), scores.getLevelScore());
         Assert.Equal("4500", LabelText("Pause_score_label"));
         Assert.Equal(3, scores.getBrainsEarned());
-        Assert.True(scores.checkHighScore());
-        Assert.False(scores.checkHighScore());
+        Assert.True(GameObject.Find("Pause_highscore_badge") != null);
+        Assert.Equal(4500, scores.getHighScore(Application.loadedLevel));
+        Assert.Equal(3, scores.getHighScoreBrainsEarned(Application.loadedLevel));
+
+        // Replayed with a worse score: the high score stays and no badge shows.
+        withBrain = false;
+        int started = LevelsStarted;
+        Click("Pause_button_replay");
+        Assert.True(EngineHost.StepUntil(() => LevelsStarted > started, 120));
+        Drag(_zombie, human.transform.position);
+        Assert.True(EngineHost.StepUntil(() => PauseMenu.isPaused, 600));
+        Assert.Equal("1500", LabelText("Pause_score_label"));
+        Assert.True(GameObject.Find("Pause_highscore_badge") == null);
         Assert.Equal(4500, scores.getHighScore(Application.loadedLevel));
 
-        scores.numZombiesLost = 1;
-        scores.saveHighScore(Application.loadedLevel);
-        Assert.Equal(3000, scores.getHighScore(Application.loadedLevel));
-        Assert.Equal(2, scores.getHighScoreBrainsEarned(Application.loadedLevel));
         scores.numHumansDefeated = 0;
-        level.sceneManager.awardedBaitBrains = 0;
         Assert.Equal(0, scores.getBrainsEarned());
     }
 

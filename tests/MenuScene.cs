@@ -29,6 +29,11 @@ public static class MenuScene
         new GameObject("Achievements").AddComponent<AchievementManager>();
         new GameObject("AdNetworks").AddComponent<AdNetworkPluginManager>();
         new GameObject("Flurry").AddComponent<FlurryManager>();
+        PlayerInfo info = new GameObject("PlayerInfo").AddComponent<PlayerInfo>();
+        info.DailyBonus = 10;
+        info.CumulativeMultiplier = 0.5f;
+        info.SecretLargeBonus = 100;
+        info.DaysToLargeBonus = 4;
         m.popup = Popup();
         m.sceneManager.popupDialog = m.popup;
         m.dressing = DressingRoom(prefabs, m);

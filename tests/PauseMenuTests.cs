@@ -105,6 +105,10 @@ public class PauseMenuTests : GameTest
         Click("Close");
         Assert.False(PauseMenu.isPaused);
         Assert.Equal(1, dismissed);
+        PauseMenu.getInstance().ShowZombiePopup("Screamer");
+        Assert.StartsWith("The screamer", LabelText("Body"));
+        PauseMenu.getInstance().ShowZombiePopup("Lunger");
+        Assert.StartsWith("The lunger", LabelText("Body"));
     }
 
     private static GameObject HudButton(string name, float x, Texture2D[] textures)
@@ -144,6 +148,9 @@ public class PauseMenuTests : GameTest
 
         ClickAt(0.9f);
         Assert.True(PauseMenu.getInstance().IsVisible());
+        Assert.True(PauseMenu.isPaused);
+        Assert.False(PrefManager.getInstance().levelComplete[0]);
+        Assert.True(GameObject.Find("Pause_button_next") == null);
         Assert.Equal(textures[2], pause.guiTexture.texture);
 
         ClickAt(0.5f);

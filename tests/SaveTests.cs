@@ -146,6 +146,9 @@ public class SaveTests : GameTest
         {
             AchievementManager.SetUserID("default");
         }
+        // Three minutes of a level with no human eaten earns sitidle1.
+        EngineHost.StepSeconds(181f);
+        Assert.Equal(new[] { "headbonker1", "sitidle1" }, earned);
     }
 
     [Fact]
