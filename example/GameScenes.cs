@@ -3,6 +3,7 @@
 // Art is a blank placeholder. The tests use these builders too.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>Prefab assets: scripts never run on them; Instantiate makes live copies.</summary>
@@ -79,7 +80,7 @@ public sealed class Prefabs
         human = Human("Human", "Human");
         tower = Human("Tower", "Tower");
 
-        foreach (string hat in new[] { "hat_PartyHat", "hat_crown", "hat_fairywings", "hat_none" })
+        foreach (string hat in new[] { "hat_none", "hat_PartyHat", "hat_crown", "hat_fairywings" })
         {
             hats.Add(EngineHost.Prefab(hat, go =>
             {
@@ -289,6 +290,33 @@ public sealed class Level
 public static class Scenes
 {
     public static int Layer(string name) { return LayerMask.NameToLayer(name); }
+
+    /// <summary>Press on the zombie's handle, drag over the floor through the points, release.</summary>
+    public static void Drag(GameObject zombie, params Vector3[] floorPoints)
+    {
+        Vector3 at = zombie.transform.Find("zombieHandle").position;
+        EngineHost.SetMouse(Camera.main.WorldToScreenPoint(at), true);
+        EngineHost.Step();
+        at.y = 0f;
+        foreach (Vector3 point in floorPoints)
+        {
+            int steps = Math.Max(1, (int)Math.Ceiling(Vector3.Distance(at, point) / 0.5f));
+            for (int i = 1; i <= steps; i++)
+            {
+                EngineHost.SetMouse(Camera.main.WorldToScreenPoint(Vector3.Lerp(at, point, (float)i / steps)), true);
+                EngineHost.Step();
+            }
+            at = point;
+        }
+        EngineHost.SetMouse(Camera.main.WorldToScreenPoint(at), false);
+        EngineHost.Step();
+    }
+
+    /// <summary>The longest path line on show, or null.</summary>
+    public static VectorLine PathLine()
+    {
+        return Vector.lines.Where(l => l.active && l.name == "Path").OrderByDescending(l => l.points3.Length).FirstOrDefault();
+    }
 
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition)
     {

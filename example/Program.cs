@@ -33,19 +33,8 @@ public static class Program
             : "No saved progress yet: the defaults were written.");
 
         // Press on the zombie's handle, drag over the floor to the human, release.
-        Camera camera = Camera.main;
-        Vector3 from = camera.WorldToScreenPoint(zombie.transform.Find("zombieHandle").position);
-        Vector3 to = camera.WorldToScreenPoint(human.transform.position);
-        EngineHost.SetMouse(from, true);
-        EngineHost.Step();
-        for (int i = 1; i <= 30; i++)
-        {
-            EngineHost.SetMouse(Vector3.Lerp(from, to, i / 30f), true);
-            EngineHost.Step();
-        }
-        EngineHost.SetMouse(to, false);
-        EngineHost.Step();
-        VectorLine path = Vector.lines.Where(l => l.active).OrderByDescending(l => l.points3.Length).First();
+        Scenes.Drag(zombie, human.transform.position);
+        VectorLine path = Scenes.PathLine();
         Console.WriteLine("Path drawn through " + path.points3.Length + " points: " + path.points3.First() + " to " + path.points3.Last());
 
         PauseMenu menu = PauseMenu.getInstance();

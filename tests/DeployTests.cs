@@ -19,24 +19,6 @@ public class DeployTests : GameTest
         });
     }
 
-    private static GameObject GuiButton(string name, Vector3 viewport)
-    {
-        var go = new GameObject(name);
-        go.transform.position = viewport;
-        go.transform.localScale = new Vector3(0.08f, 0.08f, 1f);
-        go.AddComponent<GUITexture>();
-        return go;
-    }
-
-    private static void ClickScreen(Vector3 screen)
-    {
-        EngineHost.SetMouse(screen, true);
-        EngineHost.Step();
-        EngineHost.SetMouse(screen, false);
-        EngineHost.Step();
-    }
-
-    private static Vector3 ViewportToScreen(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, 0); }
 
     private static Path NewPath(string name, params Vector3[] nodes)
     {
@@ -186,18 +168,13 @@ public class DeployTests : GameTest
         return Enumerable.Range(0, steps + 1).Select(i => Vector3.Lerp(from, to, (float)i / steps)).ToArray();
     }
 
-    private Vector3[] PathPoints()
-    {
-        return Vector.lines.Where(l => l.active && l.name == "Path").OrderByDescending(l => l.points3.Length).First().points3;
-    }
-
     [Fact]
     public void ASwipeSnapsTheZombiesPathToTheGrid()
     {
         SwipeLevel(l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 0)));
         Swipe(new[] { new Vector3(-8, 1, 0) }.Concat(Line(new Vector3(-7.3f, 0, 0.4f), new Vector3(1.3f, 0, 3.6f), 12)).ToArray());
 
-        Vector3[] path = PathPoints();
+        Vector3[] path = Scenes.PathLine().points3;
         Assert.True(path.Length >= 5);
         Assert.All(path.Skip(1), p => Assert.True(p.x == System.MathF.Round(p.x) && p.z == System.MathF.Round(p.z), p.ToString()));
         Assert.Equal(new Vector3(1, 0, 4), path.Last());
@@ -227,12 +204,12 @@ public class DeployTests : GameTest
             GameObject.Find("Floor").GetComponent<BoxCollider>().size = new Vector3(24, 1, 24);
         });
         Swipe(new[] { new Vector3(-8, 1, 0) }.Concat(Line(new Vector3(-7, 0, 0), new Vector3(6, 0, 0), 13)).ToArray());
-        Assert.Equal(new Vector3(-3, 0, 0), PathPoints().Last());
+        Assert.Equal(new Vector3(-3, 0, 0), Scenes.PathLine().points3.Last());
 
         Assert.True(EngineHost.StepUntil(() => !_zombie.GetComponent<PathFollower>().hasPath, 300));
         prefabs.Tweaks.creeperTweaks.zombiePathLength = 0f;
         Vector3 at = _zombie.transform.position;
         Swipe(new[] { at + Vector3.up }.Concat(Line(at + Vector3.right, new Vector3(16, 0, 0), 14)).ToArray());
-        Assert.Equal(new Vector3(11, 0, 0), PathPoints().Last());
+        Assert.Equal(new Vector3(11, 0, 0), Scenes.PathLine().points3.Last());
     }
 }

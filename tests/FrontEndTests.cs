@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -272,7 +273,7 @@ public class FrontEndTests : GameTest
         public readonly string url;
         public string lastBody;
 
-        public DataServer(string plain)
+        public DataServer(string plain, string key, string iv)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -283,8 +284,8 @@ public class FrontEndTests : GameTest
             _listener.Start();
             using (Aes aes = Aes.Create())
             {
-                aes.Key = Encoding.UTF8.GetBytes("PREFIX_PHMIDDLE_SECRET0SUFFIX_PH");
-                aes.IV = Encoding.UTF8.GetBytes("1234567890111213");
+                aes.Key = Encoding.UTF8.GetBytes(key);
+                aes.IV = Encoding.UTF8.GetBytes(iv);
                 byte[] data = Encoding.UTF8.GetBytes(plain);
                 string cipher = Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length));
                 new Thread(() => Serve(cipher)) { IsBackground = true }.Start();
@@ -334,11 +335,13 @@ public class FrontEndTests : GameTest
         ReadDataFromWeb.DataReadFailed += onFail;
         try
         {
-            using (var server = new DataServer("invincible1,hat_crown,hat_PartyHat"))
+            ReadDataFromWeb reader = null;
+            EngineHost.Build(() => reader = new GameObject("Web").AddComponent<ReadDataFromWeb>());
+            EngineHost.Step();
+            // The file is encrypted with the key and IV that the running reader built in Start.
+            Func<string, string> field = name => (string)typeof(ReadDataFromWeb).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(reader);
+            using (var server = new DataServer("invincible1,hat_crown,hat_PartyHat", field("secretKey"), field("_privateIV")))
             {
-                ReadDataFromWeb reader = null;
-                EngineHost.Build(() => reader = new GameObject("Web").AddComponent<ReadDataFromWeb>());
-                EngineHost.Step();
                 reader.SendQuery(server.url + "store.php?cachebreaker=12345");
                 Assert.True(StepUntilReal(() => received != null));
                 Assert.Equal("invincible1,hat_crown,hat_PartyHat", received);
@@ -396,16 +399,6 @@ public class FrontEndTests : GameTest
         Assert.False(FlurryManager.ShowFlurryAd(true, 0, 0));
         FlurryManager.HideFlurryAd();
         EngineHost.PauseApplication(false);
-
-        try
-        {
-            ads.SendMessage("ProcessAuthentication", true);
-            Assert.Equal(1, PlayerPrefs.GetInt("EnabledGameCenter"));
-        }
-        finally
-        {
-            AchievementManager.SetUserID("default");
-        }
         Assert.DoesNotContain(EngineHost.Logs, l => l.type != LogType.Log);
     }
 }

@@ -107,35 +107,28 @@ public abstract class GameTest : IDisposable
 
     protected static Vector3 ScreenOf(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
-    /// <summary>Press on the zombie's handle, drag over the floor through the points, release.</summary>
-    protected static void Drag(GameObject zombie, params Vector3[] floorPoints)
+    /// <summary>Mouse down and up at a screen point, a frame each.</summary>
+    protected static void ClickScreen(Vector3 screen)
     {
-        Vector3 at = zombie.transform.Find("zombieHandle").position;
-        EngineHost.SetMouse(ScreenOf(at), true);
+        EngineHost.SetMouse(screen, true);
         EngineHost.Step();
-        at.y = 0f;
-        foreach (Vector3 point in floorPoints)
-        {
-            int steps = Math.Max(1, (int)Math.Ceiling(Vector3.Distance(at, point) / 0.5f));
-            for (int i = 1; i <= steps; i++)
-            {
-                EngineHost.SetMouse(ScreenOf(Vector3.Lerp(at, point, (float)i / steps)), true);
-                EngineHost.Step();
-            }
-            at = point;
-        }
-        EngineHost.SetMouse(ScreenOf(at), false);
+        EngineHost.SetMouse(screen, false);
         EngineHost.Step();
     }
 
-    /// <summary>Press and release on the zombie's handle within a frame: a tap.</summary>
-    protected static void Tap(GameObject zombie)
+    protected static Vector3 ViewportToScreen(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, 0); }
+
+    /// <summary>A press and release on the zombie's handle: a tap.</summary>
+    protected static void Tap(GameObject zombie) { ClickScreen(ScreenOf(zombie.transform.Find("zombieHandle").position)); }
+
+    /// <summary>A GUITexture button at a viewport point.</summary>
+    protected static GameObject GuiButton(string name, Vector3 viewport)
     {
-        Vector3 at = ScreenOf(zombie.transform.Find("zombieHandle").position);
-        EngineHost.SetMouse(at, true);
-        EngineHost.Step();
-        EngineHost.SetMouse(at, false);
-        EngineHost.Step();
+        var go = new GameObject(name);
+        go.transform.position = viewport;
+        go.transform.localScale = new Vector3(0.08f, 0.08f, 1f);
+        go.AddComponent<GUITexture>();
+        return go;
     }
 
     /// <summary>A click as NGUI's UICamera sends it.</summary>

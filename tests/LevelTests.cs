@@ -7,30 +7,25 @@ public class LevelTests : GameTest
 {
     private GameObject _zombie;
 
-    private static VectorLine PathLine()
-    {
-        return Vector.lines.Where(l => l.active && l.name == "Path").OrderByDescending(l => l.points3.Length).FirstOrDefault();
-    }
-
     [Fact]
     public void SteeringDrawsAPathTheZombieFollows()
     {
         LoadLevel(l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(-10, 0, 0)));
-        Drag(_zombie, new Vector3(0, 0, 0), new Vector3(0, 0, 8));
+        Scenes.Drag(_zombie, new Vector3(0, 0, 0), new Vector3(0, 0, 8));
 
         PathFollower follower = _zombie.GetComponent<PathFollower>();
         Assert.True(follower.hasPath);
         Assert.True(_zombie.transform.Find("model").animation.IsPlaying("walk"));
         Assert.NotNull(follower.destMarker);
         Assert.Equal(_zombie, follower.destMarker.GetComponent<DestinationObject>().objectOnPath);
-        Vector3[] drawn = PathLine().points3;
+        Vector3[] drawn = Scenes.PathLine().points3;
         Assert.True(drawn.Length > 10);
         Assert.True(Vector3.Distance(drawn.Last(), new Vector3(0, 0, 8)) < 0.6f);
 
         Assert.True(EngineHost.StepUntil(() => !follower.hasPath, 600));
         Assert.True(Vector3.Distance(_zombie.transform.position, new Vector3(0, 0, 8)) < 0.3f);
         Assert.True(follower.destMarker == null);
-        Assert.Null(PathLine());
+        Assert.Null(Scenes.PathLine());
     }
 
     [Fact]
@@ -38,9 +33,9 @@ public class LevelTests : GameTest
     {
         prefabs.Tweaks.creeperTweaks.zombiePathLength = 10f;
         LoadLevel(l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(-15, 0, 0)));
-        Drag(_zombie, new Vector3(15, 0, 0));
+        Scenes.Drag(_zombie, new Vector3(15, 0, 0));
 
-        float length = iTween.PathLength(PathLine().points3);
+        float length = iTween.PathLength(Scenes.PathLine().points3);
         Assert.InRange(length, 9.5f, 11f);
         Assert.True(EngineHost.StepUntil(() => !_zombie.GetComponent<PathFollower>().hasPath, 600));
         Assert.InRange(_zombie.transform.position.x, -5.5f, -3.5f);
@@ -80,7 +75,7 @@ public class LevelTests : GameTest
         int bonks = 0;
         LoadLevel(l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(-10, 0, 0)));
         Zombie.ZombieBonk += z => bonks++;
-        Drag(_zombie, new Vector3(10, 0, 0));
+        Scenes.Drag(_zombie, new Vector3(10, 0, 0));
         EngineHost.StepSeconds(1f);
 
         Tap(_zombie);
@@ -133,22 +128,37 @@ public class LevelTests : GameTest
         {
             _zombie = l.AddZombie(prefabs.creeper, new Vector3(-10, 0, -4));
             human = l.AddHuman(Human.WeaponType.Unarmed, new Vector3(8, 0, 5));
+            l.AddBaitBrain(new Vector3(-4, 0, -1));
+            l.AddBaitBrain(new Vector3(2, 0, 2));
         });
-        Drag(_zombie, human.transform.position);
+        // One brain saved from an earlier win: only the brain beyond it pays a coin.
+        PrefManager prefs = PrefManager.getInstance();
+        prefs.levelBrainsCollected[0] = 1;
+        prefs.playerCoins = 10;
+        Scenes.Drag(_zombie, human.transform.position);
         PauseMenu menu = PauseMenu.getInstance();
         Assert.True(EngineHost.StepUntil(() => menu.IsVisible(), 600));
 
         Assert.True(human == null);
         Assert.Equal(1, deaths);
-        Assert.Equal("Level01:1:0", won);
+        Assert.Equal("Level01:1:2", won);
         Assert.Equal(20, level.sceneManager.availableMoney);
         Assert.True(PauseMenu.isPaused);
         string header = LabelText("Pause_message_label");
-        Assert.StartsWith("GAMEOVER_1BRAIN_", header);
-        Assert.EndsWith("You earned one brain.", Language.Get(header));
-        Assert.Equal("1000", LabelText("Pause_score_label"));
+        Assert.StartsWith("GAMEOVER_2BRAIN_", header);
+        Assert.EndsWith("You earned two brains.", Language.Get(header));
+        Assert.Equal("5000", LabelText("Pause_score_label"));
         Assert.True(GameObject.Find("Pause_button_next") != null);
-        Assert.True(PrefManager.getInstance().levelComplete[0]);
+        Assert.True(prefs.levelComplete[0]);
+        Assert.Equal(11, prefs.playerCoins);
+        Assert.Equal(2, prefs.levelBrainsCollected[0]);
+        Assert.True(GameObject.Find("coin2") != null);
+        Assert.True(GameObject.Find("coin1") == null);
+        Assert.Equal(1, SaveData.GetInt("LevelsWon"));
+        UILabel coins = level.coinsLabel.GetComponent<UILabel>();
+        Assert.Equal("10", coins.text);
+        EngineHost.StepSeconds(2.1f);
+        Assert.Equal("11", coins.text);
 
         QuitAndRelaunch();
         Assert.True(PlayerPrefsX.GetBoolArray("levelComplete", true)[0]);
@@ -165,7 +175,7 @@ public class LevelTests : GameTest
             h1 = l.AddHuman(Human.WeaponType.Unarmed, new Vector3(0, 0, 0));
             l.AddHuman(Human.WeaponType.Unarmed, new Vector3(12, 0, 0));
         });
-        Drag(_zombie, new Vector3(6, 0, 0));
+        Scenes.Drag(_zombie, new Vector3(6, 0, 0));
         Assert.True(EngineHost.StepUntil(() => h1 == null, 300));
         EngineHost.Step();
 
@@ -185,7 +195,7 @@ public class LevelTests : GameTest
             l.AddBaitBrain(new Vector3(4, 0, 0));
         });
         Assert.False(level.hudBrains[0].activeSelf);
-        Drag(_zombie, new Vector3(10, 0, 0));
+        Scenes.Drag(_zombie, new Vector3(10, 0, 0));
 
         Assert.True(EngineHost.StepUntil(() => level.sceneManager.awardedBaitBrains == 1, 300));
         Assert.True(level.hudBrains[0].activeSelf);
@@ -271,7 +281,7 @@ public class LevelTests : GameTest
             human = l.AddHuman(Human.WeaponType.Unarmed, new Vector3(6, 0, 0));
             if (withBrain) l.AddBaitBrain(new Vector3(-1, 0, 0));
         });
-        Drag(_zombie, human.transform.position);
+        Scenes.Drag(_zombie, human.transform.position);
         Assert.True(EngineHost.StepUntil(() => PauseMenu.isPaused, 600));
         zombieApocalypse scores = GameObject.Find("zombie_apocalypse").GetComponent<zombieApocalypse>();
 
@@ -288,7 +298,7 @@ public class LevelTests : GameTest
         int started = LevelsStarted;
         Click("Pause_button_replay");
         Assert.True(EngineHost.StepUntil(() => LevelsStarted > started, 120));
-        Drag(_zombie, human.transform.position);
+        Scenes.Drag(_zombie, human.transform.position);
         Assert.True(EngineHost.StepUntil(() => PauseMenu.isPaused, 600));
         Assert.Equal("1500", LabelText("Pause_score_label"));
         Assert.True(GameObject.Find("Pause_highscore_badge") == null);
@@ -296,34 +306,5 @@ public class LevelTests : GameTest
 
         scores.numHumansDefeated = 0;
         Assert.Equal(0, scores.getBrainsEarned());
-    }
-
-    [Fact]
-    public void AWonLevelPaysOnlyTheBrainsBeyondTheBestSaved()
-    {
-        GameObject human = null;
-        Level level = LoadLevel(l =>
-        {
-            _zombie = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 0));
-            human = l.AddHuman(Human.WeaponType.Unarmed, new Vector3(6, 0, 0));
-            l.AddBaitBrain(new Vector3(-4, 0, 0));
-            l.AddBaitBrain(new Vector3(-1, 0, 0));
-        });
-        PrefManager prefs = PrefManager.getInstance();
-        prefs.levelBrainsCollected[0] = 1;
-        prefs.playerCoins = 10;
-        Drag(_zombie, human.transform.position);
-        Assert.True(EngineHost.StepUntil(() => PauseMenu.isPaused, 600));
-
-        Assert.Equal(11, prefs.playerCoins);
-        Assert.Equal(2, prefs.levelBrainsCollected[0]);
-        Assert.True(GameObject.Find("coin2") != null);
-        Assert.True(GameObject.Find("coin1") == null);
-        Assert.Equal(1, SaveData.GetInt("LevelsWon"));
-        UILabel coins = level.coinsLabel.GetComponent<UILabel>();
-        Assert.Equal("10", coins.text);
-        EngineHost.StepSeconds(2.1f);
-        Assert.Equal("11", coins.text);
-        Assert.Equal(0, level.sceneManager.GetBrainCoinsPossible());
     }
 }

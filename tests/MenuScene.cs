@@ -26,7 +26,7 @@ public static class MenuScene
         Scenes.MainCamera();
         m.sceneManager = Scenes.SceneManagerObject(prefabs);
         Scenes.InventoryOnce(prefabs);
-        new GameObject("Achievements").AddComponent<AchievementManager>();
+        AchievementsOnce();
         new GameObject("AdNetworks").AddComponent<AdNetworkPluginManager>();
         new GameObject("Flurry").AddComponent<FlurryManager>();
         PlayerInfo info = new GameObject("PlayerInfo").AddComponent<PlayerInfo>();
@@ -43,6 +43,13 @@ public static class MenuScene
         m.options = Options(out m.config);
         m.moreGames = MoreGames();
         return m;
+    }
+
+    /// <summary>The achievement manager keeps itself across loads, so only the first scene of a run makes it.</summary>
+    public static void AchievementsOnce()
+    {
+        if (Object.FindObjectOfType(typeof(AchievementManager)) != null) return;
+        new GameObject("Achievements").AddComponent<AchievementManager>();
     }
 
     private static PopupDialog Popup()

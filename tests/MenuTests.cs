@@ -45,15 +45,16 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void GoingToTheMenuFromALevelOpensDistrictSelect()
+    public void ADistrictsLastLevelGoesBackToDistrictSelect()
     {
-        LoadLevel(null);
+        LoadLevel(null, "Level10");
         EngineHost.RegisterScene(SceneManager.MainMenuName, () => menu = MenuScene.Build(prefabs));
         PrefManager.getInstance().levelBrainsCollected[4] = 3;
-        Click("Pause_button");
-        Click("Pause_button_menu");
+        PauseMenu.getInstance().ShowWonGame();
+        Click("Pause_button_next");
         Assert.True(EngineHost.StepUntil(() => Application.loadedLevelName == SceneManager.MainMenuName && LevelsStarted == 2, 120));
         Assert.False(PrefManager.getInstance().gotoDistSelect);
+        Assert.Equal(0, PrefManager.getInstance().continuousLevels);
         Assert.Equal("3/90", menu.districtSelect.totalAllBrains.text);
     }
 
@@ -139,7 +140,10 @@ public class MenuTests : GameTest
         Assert.True(creeperModel.activeSelf);
         Assert.False(menu.dressingModels[1].activeSelf);
         Assert.False(menu.dressing.leftArrow.activeSelf);
-        DressingSlotHelper crownSlot = menu.dressingSlots[1].GetComponent<DressingSlotHelper>();
+        DressingSlotHelper noHatSlot = menu.dressingSlots[0].GetComponent<DressingSlotHelper>();
+        DressingSlotHelper crownSlot = menu.dressingSlots[2].GetComponent<DressingSlotHelper>();
+        Assert.True(noHatSlot.Highlight.activeSelf);
+        Assert.False(menu.dressingSlots[1].GetComponent<DressingSlotHelper>().Highlight.activeSelf);
         Assert.Equal("hat_crown_off", crownSlot.ItemSprite.GetComponent<UISprite>().spriteName);
 
         Click(crownSlot.gameObject);
@@ -149,6 +153,7 @@ public class MenuTests : GameTest
         Assert.Equal("hat_crown_on", crownSlot.ItemSprite.GetComponent<UISprite>().spriteName);
         Click(crownSlot.gameObject);
         Assert.True(crownSlot.Highlight.activeSelf);
+        Assert.False(noHatSlot.Highlight.activeSelf);
         Assert.Equal("Crown", menu.dressing.itemHeader.text);
         Assert.Equal("Creeper:hat_crown", prefs.equippedItems);
         Assert.NotNull(creeperModel.transform.Find("model/Bip01 Head/hat_crown(Clone)"));
@@ -158,6 +163,7 @@ public class MenuTests : GameTest
         Assert.True(menu.dressing.rightArrow.activeSelf);
         if (!menu.dressingModels[0].activeSelf) Click(menu.dressing.rightArrow);
         Assert.NotNull(menu.dressingModels[0].transform.Find("model/Bip01 Head/hat_crown(Clone)"));
+        Assert.True(menu.dressingSlots[2].GetComponent<DressingSlotHelper>().Highlight.activeSelf);
         Click(menu.dressing.rightArrow);
         Assert.True(menu.dressingModels[1].activeSelf);
         Assert.False(menu.dressingModels[0].activeSelf);

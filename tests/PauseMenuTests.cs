@@ -8,7 +8,7 @@ public class PauseMenuTests : GameTest
 
     private void RegisterAll()
     {
-        foreach (string level in new[] { "Level01", "Level02", "Level10", "Level30" })
+        foreach (string level in new[] { "Level01", "Level02", "Level30" })
         {
             EngineHost.RegisterScene(level, () => Scenes.BuildLevel(prefabs, l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 0))));
         }
@@ -23,7 +23,7 @@ public class PauseMenuTests : GameTest
         PauseMenu.Paused += (s, e) => paused++;
         PauseMenu.Unpaused += (s, e) => resumed++;
         Level level = LoadLevel(l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 0)));
-        Drag(_zombie, new Vector3(8, 0, 0));
+        Scenes.Drag(_zombie, new Vector3(8, 0, 0));
         EngineHost.StepSeconds(0.5f);
 
         Click(level.pauseButton);
@@ -61,7 +61,7 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
-    public void NextLevelGoesOnDistrictEndsGoToTheMenuAndTheLastLevelToTheEnd()
+    public void NextLevelGoesOnAndTheLastLevelToTheEnd()
     {
         RegisterAll();
         StartScene("Level01");
@@ -71,18 +71,10 @@ public class PauseMenuTests : GameTest
         Assert.Equal("Level02", Application.loadedLevelName);
         Assert.Equal(1, PrefManager.getInstance().continuousLevels);
 
-        StartScene("Level10");
-        PauseMenu.getInstance().ShowWonGame();
-        Click("Pause_button_next");
-        Assert.True(EngineHost.StepUntil(() => LevelsStarted == 4, 60));
-        Assert.Equal(SceneManager.MainMenuName, Application.loadedLevelName);
-        Assert.False(PrefManager.getInstance().gotoDistSelect);
-        Assert.Equal(0, PrefManager.getInstance().continuousLevels);
-
         StartScene("Level30");
         PauseMenu.getInstance().ShowWonGame();
         Click("Pause_button_next");
-        Assert.True(EngineHost.StepUntil(() => LevelsStarted == 6, 60));
+        Assert.True(EngineHost.StepUntil(() => LevelsStarted == 4, 60));
         Assert.Equal(SceneManager.EndGameCinematicName, Application.loadedLevelName);
     }
 
@@ -113,22 +105,12 @@ public class PauseMenuTests : GameTest
 
     private static GameObject HudButton(string name, float x, Texture2D[] textures)
     {
-        var go = new GameObject(name);
-        go.transform.position = new Vector3(x, 0.05f, 50f);
-        go.transform.localScale = new Vector3(0.06f, 0.06f, 1f);
-        go.AddComponent<GUITexture>().texture = textures[0];
+        GameObject go = GuiButton(name, new Vector3(x, 0.05f, 1f));
+        go.guiTexture.texture = textures[0];
         go.AddComponent<btnBasic>().btn_textures = textures;
         return go;
     }
 
-    private static void ClickAt(float x)
-    {
-        var screen = new Vector3(x * Screen.width, 0.05f * Screen.height, 0);
-        EngineHost.SetMouse(screen, true);
-        EngineHost.Step();
-        EngineHost.SetMouse(screen, false);
-        EngineHost.Step();
-    }
 
     [Fact]
     public void ThePrototypeHudPausesIntoTheSummaryAndLoadsLevels()
@@ -146,22 +128,22 @@ public class PauseMenuTests : GameTest
         EngineHost.RegisterScene("MainMenu", () => Scenes.BuildLevel(prefabs, null));
         StartScene("Level01");
 
-        ClickAt(0.9f);
+        ClickScreen(ViewportToScreen(new Vector3(0.9f, 0.05f)));
         Assert.True(PauseMenu.getInstance().IsVisible());
         Assert.True(PauseMenu.isPaused);
         Assert.False(PrefManager.getInstance().levelComplete[0]);
         Assert.True(GameObject.Find("Pause_button_next") == null);
         Assert.Equal(textures[2], pause.guiTexture.texture);
 
-        ClickAt(0.5f);
+        ClickScreen(ViewportToScreen(new Vector3(0.5f, 0.05f)));
         Assert.True(EngineHost.StepUntil(() => LevelsStarted == 2, 60));
         Assert.Equal("Level01", Application.loadedLevelName);
-        ClickAt(0.7f);
+        ClickScreen(ViewportToScreen(new Vector3(0.7f, 0.05f)));
         Assert.True(EngineHost.StepUntil(() => LevelsStarted == 3, 60));
         Assert.Equal("Level02", Application.loadedLevelName);
 
         StartScene("Level01");
-        ClickAt(0.3f);
+        ClickScreen(ViewportToScreen(new Vector3(0.3f, 0.05f)));
         Assert.True(EngineHost.StepUntil(() => LevelsStarted == 5, 60));
         Assert.Equal("MainMenu", Application.loadedLevelName);
     }
@@ -176,7 +158,7 @@ public class PauseMenuTests : GameTest
             HudButton("btn_close", 0.9f, textures);
             new GameObject("levelSummary").AddComponent<levelSummary>();
         });
-        ClickAt(0.9f);
+        ClickScreen(ViewportToScreen(new Vector3(0.9f, 0.05f)));
         EngineHost.Step();
         Assert.True(GameObject.Find("levelSummary") == null);
     }

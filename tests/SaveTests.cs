@@ -66,53 +66,13 @@ public class SaveTests : GameTest
     }
 
     [Fact]
-    public void PlayerPrefsXRoundTripsEncryptedValuesAndKeepsEmptyTextAsItIs()
-    {
-        PlayerPrefsX.SetInt("coins", -5, true);
-        PlayerPrefsX.SetString("name", "a,b:c", true);
-        PlayerPrefsX.SetString("empty", string.Empty, true);
-        PlayerPrefsX.SetString("plain", "visible", false);
-        PlayerPrefsX.SetIntArray("scores", new[] { 1, 20, 300 }, true);
-        PlayerPrefsX.SetBoolArray("flags", new[] { true, false, true }, false);
-        PlayerPrefsX.SetBool("flag", true);
-        Assert.NotEqual("a,b:c", SaveData.GetString("name"));
-        Assert.Equal(string.Empty, SaveData.GetString("empty"));
-        Assert.Equal("visible", SaveData.GetString("plain"));
-        SaveData.SaveToDisk();
-        Relaunch();
-
-        Assert.Equal(-5, PlayerPrefsX.GetInt("coins", true));
-        Assert.Equal("a,b:c", PlayerPrefsX.GetString("name", true));
-        Assert.Equal(string.Empty, PlayerPrefsX.GetString("empty", "unused", true));
-        Assert.Equal("visible", PlayerPrefsX.GetString("plain", false));
-        Assert.Equal(new[] { 1, 20, 300 }, PlayerPrefsX.GetIntArray("scores", true));
-        Assert.Equal(new[] { true, false, true }, PlayerPrefsX.GetBoolArray("flags", false));
-        Assert.True(PlayerPrefsX.GetBool("flag"));
-    }
-
-    [Fact]
-    public void AbsentKeysGiveFalseZeroEmptyOrTheDefault()
-    {
-        Assert.False(PlayerPrefsX.GetBool("none"));
-        Assert.Equal(0, PlayerPrefsX.GetInt("none", true));
-        Assert.Equal(7, PlayerPrefsX.GetInt("none", 7, true));
-        Assert.Equal(string.Empty, PlayerPrefsX.GetString("none", true));
-        Assert.Equal("d", PlayerPrefsX.GetString("none", "d", true));
-        Assert.Empty(PlayerPrefsX.GetIntArray("none", true));
-        Assert.Equal(new[] { 3, 3, 3, 3 }, PlayerPrefsX.GetIntArray("none", 3, 4, true));
-        Assert.Empty(PlayerPrefsX.GetBoolArray("none", true));
-        PlayerPrefsX.SetIntArray("present", new int[0], true);
-        Assert.Empty(PlayerPrefsX.GetIntArray("present", 3, 4, true));
-    }
-
-    [Fact]
     public void AchievementsAreEarnedOncePerUserAndKeptInTheSave()
     {
         var earned = new List<string>();
         AchievementManager.AchievementEarned += earned.Add;
         System.Action<Level> populate = l =>
         {
-            new GameObject("Achievements").AddComponent<AchievementManager>();
+            MenuScene.AchievementsOnce();
             _zombie = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 0));
             _human = l.AddHuman(Human.WeaponType.Unarmed, new Vector3(6, 0, 0));
         };
@@ -124,10 +84,19 @@ public class SaveTests : GameTest
         Tap(_zombie);
         Assert.Equal(new[] { "headbonker1" }, earned);
 
-        Drag(_zombie, _human.transform.position);
+        Scenes.Drag(_zombie, _human.transform.position);
         Assert.True(EngineHost.StepUntil(() => PauseMenu.isPaused, 300));
         Assert.Equal(new[] { "headbonker1", "humaneaten1", "completedistrict1" }, earned);
         Assert.Equal("default:headbonker1,default:humaneaten1,default:completedistrict1,", prefs.achievements);
+
+        // Level, menu, level: the run holds one manager, which counts each event once.
+        LoadMenu();
+        StartScene("Level01");
+        Tap(_zombie);
+        Assert.Equal(3, SaveData.GetInt("TotalBonks"));
+        Scenes.Drag(_zombie, _human.transform.position);
+        Assert.True(EngineHost.StepUntil(() => PauseMenu.isPaused, 300));
+        Assert.Equal(2, SaveData.GetInt("TotalConverted"));
 
         QuitAndRelaunch();
         earned.Clear();

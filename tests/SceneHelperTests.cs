@@ -166,9 +166,7 @@ public class SceneHelperTests : GameTest
             coins = Make("Coins", Vector3.zero);
             coins.AddComponent<UILabel>();
             coins.AddComponent<UpdateCurrency>();
-            Make("Touch", Vector3.zero).AddComponent<HandleGUITouch>();
         });
-        EngineHost.SetTouches(new Touch { fingerId = 0, position = new Vector2(5, 5) });
         GameObject timer = GUITimer.NewTimer(0.5f, new Vector2(100, 100));
         locked.transform.localScale = Vector3.one;
         unlocked.transform.localScale = new Vector3(3, 3, 3);

@@ -76,7 +76,7 @@ public class SpecialZombieTests : GameTest
         Assert.True(lurker.IsActivated());
         Assert.Equal("invisible", skin.sharedMaterial.name);
 
-        Drag(_zombie, new Vector3(8, 0, 0));
+        Scenes.Drag(_zombie, new Vector3(8, 0, 0));
         EngineHost.StepSeconds(1f);
         Assert.False(lurker.IsActivated());
         Assert.Equal("skin", skin.sharedMaterial.name);
@@ -127,7 +127,7 @@ public class SpecialZombieTests : GameTest
             _zombie = l.AddZombie(prefabs.creeper, new Vector3(0, 0, 0));
             _other = l.AddZombie(prefabs.creeper, new Vector3(6, 0, 0));
         });
-        Drag(_other, new Vector3(0.4f, 0, 0));
+        Scenes.Drag(_other, new Vector3(0.4f, 0, 0));
         Assert.True(EngineHost.StepUntil(() => !_other.GetComponent<PathFollower>().hasPath, 300));
         EngineHost.StepSeconds(1f);
 
