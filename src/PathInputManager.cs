@@ -143,8 +143,8 @@ public class PathInputManager : MonoBehaviour {
                             {
                                 if (!objectOnPath.GetComponent<PathFollower>().AddPathNode(destObject.transform.position))
                                 {
-                                    // A refused node ends the drag; later frames ignore input
-                                    // until the press is released, which still starts the path.
+                                    // A refused node ends the drag; the release unpauses the
+                                    // zombie on the path drawn so far.
                                     destObject = null;
                                 }
                                 else

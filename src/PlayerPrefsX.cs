@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 
 /// <summary>
@@ -52,7 +51,11 @@ public static class PlayerPrefsX
 			return stored;
 		}
 		string plain = EncryptedData.Decrypt(stored);
-		return plain ?? defaultValue;
+		if (plain == null)
+		{
+			return defaultValue;
+		}
+		return plain;
 	}
 
 	public static void SetString(string key, string value, bool encrypted)
@@ -71,7 +74,13 @@ public static class PlayerPrefsX
 		{
 			return new int[0];
 		}
-		return Array.ConvertAll(text.Split(','), s => int.Parse(s, CultureInfo.InvariantCulture));
+		string[] parts = text.Split(',');
+		int[] values = new int[parts.Length];
+		for (int i = 0; i < parts.Length; i++)
+		{
+			values[i] = int.Parse(parts[i], CultureInfo.InvariantCulture);
+		}
+		return values;
 	}
 
 	/// <summary>
@@ -93,16 +102,32 @@ public static class PlayerPrefsX
 
 	public static void SetIntArray(string key, int[] values, bool encrypted)
 	{
-		SetString(key, string.Join(",", Array.ConvertAll(values, v => v.ToString(CultureInfo.InvariantCulture))), encrypted);
+		string[] parts = new string[values.Length];
+		for (int i = 0; i < values.Length; i++)
+		{
+			parts[i] = values[i].ToString(CultureInfo.InvariantCulture);
+		}
+		SetString(key, string.Join(",", parts), encrypted);
 	}
 
 	public static bool[] GetBoolArray(string key, bool encrypted)
 	{
-		return Array.ConvertAll(GetIntArray(key, encrypted), v => v == 1);
+		int[] ints = GetIntArray(key, encrypted);
+		bool[] values = new bool[ints.Length];
+		for (int i = 0; i < ints.Length; i++)
+		{
+			values[i] = ints[i] == 1;
+		}
+		return values;
 	}
 
 	public static void SetBoolArray(string key, bool[] values, bool encrypted)
 	{
-		SetIntArray(key, Array.ConvertAll(values, v => v ? 1 : 0), encrypted);
+		int[] ints = new int[values.Length];
+		for (int i = 0; i < values.Length; i++)
+		{
+			ints[i] = values[i] ? 1 : 0;
+		}
+		SetIntArray(key, ints, encrypted);
 	}
 }

@@ -276,5 +276,9 @@ public class SceneHelperTests : GameTest
         EngineHost.StepSeconds(1f);
         Assert.Equal(0f, mover.transform.position.x, 1);
         Assert.Empty(EngineHost.OpenedURLs);
+        EngineHost.PressGUIButton("http://itween.pixelplacement.com");
+        EngineHost.Step();
+        EngineHost.Step();
+        Assert.Equal(new[] { "http://itween.pixelplacement.com" }, EngineHost.OpenedURLs);
     }
 }

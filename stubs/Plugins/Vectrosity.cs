@@ -1,5 +1,5 @@
 // Replacement for the Vectrosity plug-in (not Vectrosity itself; a line renderer, so a plain
-// stand-in): lines keep their points and settings so a run can read the drawn path; nothing is drawn.
+// stand-in): lines keep their points so a run can read the drawn path; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,11 +11,7 @@ public class VectorLine
     public Vector3[] points3;
     public Color color;
     public Material material;
-    public float lineWidth;
-    public LineType lineType;
     public bool active = true;
-    public float textureScale = 1f;
-    public float textureOffset;
 
     public VectorLine(string name, Vector3[] points, Color color, Material material, float width, LineType lineType)
     {
@@ -23,8 +19,6 @@ public class VectorLine
         points3 = (Vector3[])points.Clone();
         this.color = color;
         this.material = material;
-        lineWidth = width;
-        this.lineType = lineType;
         Vector.lines.Add(this);
     }
 
@@ -46,11 +40,6 @@ public static class Vector
         line = null;
     }
 
-    public static void SetTextureScale(VectorLine line, float textureScale) { SetTextureScale(line, textureScale, 0f); }
-
-    public static void SetTextureScale(VectorLine line, float textureScale, float offset)
-    {
-        line.textureScale = textureScale;
-        line.textureOffset = offset;
-    }
+    /// <summary>A renderer's work: the texture is not drawn.</summary>
+    public static void SetTextureScale(VectorLine line, float textureScale, float offset = 0f) { }
 }

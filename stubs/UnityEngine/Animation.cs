@@ -7,13 +7,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
     public class AnimationClip : Object
     {
         /// <summary>Set by the host, art being placeholders.</summary>
         public float length { get; set; }
-        public WrapMode wrapMode { get; set; }
     }
 
     public class AnimationState
@@ -24,7 +21,6 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
-        public WrapMode wrapMode { get; set; }
         public float length { get { return clip.length; } }
         public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
     }
@@ -34,14 +30,13 @@ namespace UnityEngine
         private List<AnimationState> _states = new List<AnimationState>();
         private readonly Queue<string> _queued = new Queue<string>();
         public AnimationClip clip;
-        public WrapMode wrapMode;
 
         public AnimationState this[string name] { get { return _states.FirstOrDefault(s => s.name == name); } }
 
         public void AddClip(AnimationClip clip, string newName)
         {
             _states.RemoveAll(s => s.name == newName);
-            _states.Add(new AnimationState(clip, newName) { wrapMode = clip.wrapMode });
+            _states.Add(new AnimationState(clip, newName));
             if (this.clip == null) this.clip = clip;
         }
 
@@ -89,9 +84,6 @@ namespace UnityEngine
             foreach (AnimationState s in _states.Where(st => st.enabled))
             {
                 s.time += s.speed * Time.deltaTime;
-                WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
-                if (mode == WrapMode.Loop && s.length > 0) { s.time = ((s.time % s.length) + s.length) % s.length; continue; }
-                if (mode == WrapMode.ClampForever) continue;
                 if ((s.speed >= 0 && s.time >= s.length) || (s.speed < 0 && s.time <= 0)) { s.enabled = false; s.time = 0f; }
             }
             if (!isPlaying && _queued.Count > 0) Play(_queued.Dequeue());
@@ -102,22 +94,18 @@ namespace UnityEngine
             var src = (Animation)source;
             enabled = src.enabled;
             clip = src.clip;
-            wrapMode = src.wrapMode;
-            _states = src._states.Select(s => new AnimationState(s.clip, s.name) { wrapMode = s.wrapMode, speed = s.speed }).ToList();
+            _states = src._states.Select(s => new AnimationState(s.clip, s.name) { speed = s.speed }).ToList();
         }
     }
 
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency,
-                                   length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
         }
     }
 
@@ -127,7 +115,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
         private bool _playing;
         private float _startTime;
 
@@ -139,7 +126,7 @@ namespace UnityEngine
             get
             {
                 if (!_playing || clip == null) return false;
-                return loop || Time.time - _startTime < clip.length / Math.Max(Math.Abs(pitch), 1e-3f);
+                return Time.time - _startTime < clip.length / Math.Max(Math.Abs(pitch), 1e-3f);
             }
         }
     }

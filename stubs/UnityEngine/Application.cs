@@ -164,7 +164,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
         public static void Save() { }
         public static void SetInt(string key, int value) { values[key] = value; }
@@ -178,7 +177,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
     }
 
     /// <summary>Reads assets from the Resources folder beside the program.</summary>
@@ -193,7 +191,7 @@ namespace UnityEngine
             string file = Directory.GetFiles(folder, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault();
             if (file == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             byte[] data = File.ReadAllBytes(file);
-            return new TextAsset { name = Path.GetFileName(path), bytes = data, text = System.Text.Encoding.UTF8.GetString(data) };
+            return new TextAsset { name = Path.GetFileName(path), text = System.Text.Encoding.UTF8.GetString(data) };
         }
     }
 

@@ -90,8 +90,6 @@ namespace UnityEngine
         /// <summary>Stops the coroutines started by that name.</summary>
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }

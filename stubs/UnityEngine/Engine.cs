@@ -516,6 +516,7 @@ namespace UnityEngine
             }
             CallOnActive("LateUpdate");
             CallOnActive("OnGUI");
+            GUILayout.pressed = null;
             RunCoroutines(true);
             ProcessDestroys();
             if (pendingLoad != null)

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (not a Unity API): the host-facing controls the example and the
 // tests use in place of the editor and player: reset, the build list of scenes, loading, frame
-// steps, mouse, touches, screen size, prefab assets and the kept log.
+// steps, mouse, touches, GUI buttons, prefab assets and the kept log.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,11 +107,11 @@ namespace UnityEngine
 
         public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
 
-        public static void SetScreenSize(int width, int height) { Screen.SetResolution(width, height, Screen.fullScreen); }
+        /// <summary>Presses the immediate-GUI button with this text: GUILayout.Button answers true for it
+        /// once, in the next frame's OnGUI.</summary>
+        public static void PressGUIButton(string text) { GUILayout.pressed = text; }
 
         /// <summary>Sends OnApplicationPause to every behaviour, as the player does when it goes to the background.</summary>
         public static void PauseApplication(bool paused) { Engine.CallOnAll("OnApplicationPause", new object[] { paused }); }
-
-        public static void ClearLogs() { logs.Clear(); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not Unity itself): vectors, quaternions (Unity's left-handed,
-// Z-X-Y Euler convention), Mathf, Color, Rect, Ray, Bounds, Matrix4x4 and Random.
+// Z-X-Y Euler convention), Mathf, Color, Rect, Ray, Matrix4x4 and Random.
 using System;
 using System.Globalization;
 
@@ -249,7 +249,6 @@ namespace UnityEngine
             return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static bool Approximately(float a, float b)
         {
@@ -307,19 +306,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
         public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
         public Vector3 GetPoint(float distance) { return origin + _direction * distance; }
-    }
-
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-        public bool Contains(Vector3 p)
-        {
-            return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-        }
     }
 
     /// <summary>Kept only as the GUI matrix value; nothing is drawn.</summary>

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get { return _name; } set { _name = value; } }
 
-        public int GetInstanceID() { return _id; }
-
         public override bool Equals(object other) { return ReferenceEquals(this, other); }
         public override int GetHashCode() { return _id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }

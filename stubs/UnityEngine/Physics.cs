@@ -26,16 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                Shape s = GetShape();
-                if (s.box) return new Bounds((s.min + s.max) * 0.5f, s.max - s.min);
-                return new Bounds(new Vector3(s.c.x, (s.ylo + s.yhi) * 0.5f, s.c.z), new Vector3(2 * s.r, s.yhi - s.ylo + 2 * s.r, 2 * s.r));
-            }
-        }
-
         internal virtual Shape GetShape() { return Shape.Box(transform.position, transform.position); }
 
         internal bool Usable { get { return enabled && !destroyed && Engine.IsLive(gameObject) && gameObject.activeInHierarchy; } }
@@ -100,7 +90,7 @@ namespace UnityEngine
                 if (other.isTrigger || other.transform.IsChildOf(transform)) continue;
                 if (Physics.GetIgnoreLayerCollision(gameObject.layer, other.gameObject.layer)) continue;
                 if (Shape.Distance(me, other.GetShape()) > skinWidth) continue;
-                var hit = new ControllerColliderHit(this, other, motion);
+                var hit = new ControllerColliderHit(other);
                 gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
                 if (!Usable) break;
             }
@@ -113,8 +103,6 @@ namespace UnityEngine
             Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
             return true;
         }
-
-        public bool isGrounded { get { return true; } }
     }
 
     public class Rigidbody : Component
@@ -126,21 +114,16 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        internal ControllerColliderHit(CharacterController controller, Collider collider, Vector3 motion)
+        internal ControllerColliderHit(Collider collider)
         {
-            this.controller = controller;
             this.collider = collider;
-            moveDirection = motion.normalized;
             point = collider.transform.position;
         }
 
-        public CharacterController controller { get; private set; }
         public Collider collider { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Vector3 point { get; private set; }
-        public Vector3 moveDirection { get; private set; }
     }
 
     public class Collision
@@ -149,17 +132,13 @@ namespace UnityEngine
         public Collider collider { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     /// <summary>A world-space axis-aligned box, or an upright capsule: the segment from (c.x, ylo, c.z)
@@ -212,10 +191,9 @@ namespace UnityEngine
         }
 
         /// <summary>Where the ray enters the shape; false when it misses or starts inside.</summary>
-        public bool Raycast(Ray ray, out float t, out Vector3 normal)
+        public bool Raycast(Ray ray, out float t)
         {
             t = float.PositiveInfinity;
-            normal = Vector3.zero;
             Vector3 o = ray.origin, d = ray.direction;
             if (box)
             {
@@ -232,11 +210,7 @@ namespace UnityEngine
                     }
                     float t1 = (lo - oa) / da, t2 = (hi - oa) / da;
                     if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                    if (t1 > tmin)
-                    {
-                        tmin = t1;
-                        normal = axis == 0 ? new Vector3(-Math.Sign(da), 0, 0) : axis == 1 ? new Vector3(0, -Math.Sign(da), 0) : new Vector3(0, 0, -Math.Sign(da));
-                    }
+                    tmin = Math.Max(tmin, t1);
                     tmax = Math.Min(tmax, t2);
                     if (tmin > tmax) return false;
                 }
@@ -256,12 +230,7 @@ namespace UnityEngine
                 {
                     float tc = (-b2 - (float)Math.Sqrt(disc)) / a2;
                     float y = o.y + d.y * tc;
-                    if (tc >= 0f && y >= ylo && y <= yhi)
-                    {
-                        t = tc;
-                        Vector3 p = ray.GetPoint(tc);
-                        normal = new Vector3(p.x - c.x, 0f, p.z - c.z).normalized;
-                    }
+                    if (tc >= 0f && y >= ylo && y <= yhi) t = tc;
                 }
             }
             // End caps as spheres.
@@ -271,7 +240,7 @@ namespace UnityEngine
                 float b3 = Vector3.Dot(oc, d), c3 = oc.sqrMagnitude - r * r, disc3 = b3 * b3 - c3;
                 if (disc3 < 0f) continue;
                 float ts = -b3 - (float)Math.Sqrt(disc3);
-                if (ts >= 0f && ts < t) { t = ts; normal = (ray.GetPoint(ts) - sc).normalized; }
+                if (ts >= 0f && ts < t) t = ts;
             }
             return !float.IsPositiveInfinity(t);
         }
@@ -320,7 +289,7 @@ namespace UnityEngine
             }
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        private static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             _ignore[layer1, layer2] = ignore;
             _ignore[layer2, layer1] = ignore;
@@ -342,10 +311,10 @@ namespace UnityEngine
             foreach (Collider c in AllColliders())
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (!c.GetShape().Raycast(ray, out float t, out Vector3 normal) || t > best) continue;
+                if (!c.GetShape().Raycast(ray, out float t) || t > best) continue;
                 best = t;
                 found = true;
-                hitInfo = new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t), normal = normal };
+                hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(t) };
             }
             return found;
         }

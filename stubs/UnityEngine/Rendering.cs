@@ -120,15 +120,13 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Texture mainTexture;
-        public Shader shader;
 
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : string.Empty; }
+        public Material(Shader shader) { name = shader != null ? shader.name : string.Empty; }
 
         public Material(Material source)
         {
             color = source.color;
             mainTexture = source.mainTexture;
-            shader = source.shader;
             name = source.name;
         }
     }
@@ -189,11 +187,10 @@ namespace UnityEngine
         public Vector3[] vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
-        public Vector3[] normals = new Vector3[0];
 
-        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; normals = new Vector3[0]; }
+        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
         public void RecalculateBounds() { }
-        public void RecalculateNormals() { normals = vertices.Select(v => Vector3.up).ToArray(); }
+        public void RecalculateNormals() { }
     }
 
     public class MeshFilter : Component
@@ -252,9 +249,17 @@ namespace UnityEngine
 
     public static class GUILayout
     {
+        /// <summary>The text of the button the host pressed, for the next OnGUI pass.</summary>
+        internal static string pressed;
+
         public static void Label(string text) { }
-        /// <summary>Nothing is clicked in immediate GUI here.</summary>
-        public static bool Button(string text) { return false; }
+        /// <summary>True once, in the OnGUI pass after the host pressed the button with this text.</summary>
+        public static bool Button(string text)
+        {
+            if (text != pressed) return false;
+            pressed = null;
+            return true;
+        }
         public static void BeginHorizontal() { }
         public static void EndHorizontal() { }
     }

@@ -105,9 +105,6 @@ namespace UnityEngine
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
         /// <summary>Enumerates a copy of the direct children, so the loop body may reparent or destroy them.</summary>
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
