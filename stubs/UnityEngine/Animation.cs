@@ -101,11 +101,10 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
         }
     }
 
