@@ -65,11 +65,12 @@ public class AchievementManager : MonoBehaviour
 
     /// <summary>
     /// Stored as "user:id," entries; the trailing comma stops "eat20" from matching inside
-    /// "eat20free". Returns false before the first OnLevelStarted because _prefMgr is null.
+    /// "eat20free", and the leading one stops user "bob" from matching inside "xbob". Returns false
+    /// before the first OnLevelStarted because _prefMgr is null.
     /// </summary>
     bool CheckAndAddAchievement(string achievement)
     {
-        if (_prefMgr != null && !_prefMgr.achievements.Contains(_userID + achievement + ","))
+        if (_prefMgr != null && !("," + _prefMgr.achievements).Contains("," + _userID + achievement + ","))
         {
             _prefMgr.achievements += _userID + achievement + ",";
             OnAchievementEarned(achievement);
@@ -87,7 +88,7 @@ public class AchievementManager : MonoBehaviour
     /// </summary>
     bool CheckAchievement(string achievement)
     {
-        return (_prefMgr != null && !_prefMgr.achievements.Contains(_userID + achievement + ","));
+        return (_prefMgr != null && !("," + _prefMgr.achievements).Contains("," + _userID + achievement + ","));
     }
 
     void Start()

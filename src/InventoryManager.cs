@@ -219,6 +219,9 @@ public class InventoryManager : MonoBehaviour
 			}
 		}		
 
+		// A saved name that matches no prefab, such as a removed hat, puts nothing on.
+		if (obj == null)
+			return;
 			
 		obj = (GameObject)Instantiate (obj);
 		AttachObject attach = obj.GetComponent<AttachObject>();

@@ -53,9 +53,8 @@ public class Keylock : MonoBehaviour {
 			}
 			else
 			{
-				// The buttons are not reset here, so pressed keys stay locked until a clear (-1)
-				// is sent.
 				index = 0;		// wrong, try again
+				gameObject.BroadcastMessage ("ResetButton");
 			}
 		}
 		

@@ -24,7 +24,14 @@ public class PopupZombieInfo : MonoBehaviour
 	
 	string	_zombieType;
 	GameObject _zombie;
+	Vector3 _bodyTextScale;
 	
+
+	void Awake () {
+		// The size every type but Hammer and Lurker shows. Awake runs when the card is first
+		// activated, before its first Show.
+		_bodyTextScale = bodyTextLabel.transform.localScale;
+	}
 
 	void Start () {
 		HideAllZombies();
@@ -34,8 +41,9 @@ public class PopupZombieInfo : MonoBehaviour
 	public void Show( string zombieType )
 	{
 		_zombieType = zombieType;
-		// An unmatched type leaves _zombie and both labels as set by the previous call, so that
-		// model shows again.
+		bodyTextLabel.transform.localScale = _bodyTextScale;
+		// An unmatched type leaves _zombie and both labels' text as set by the previous call, so
+		// that model shows again.
 		switch( zombieType )
 		{
 		case "Creeper":	
@@ -57,8 +65,6 @@ public class PopupZombieInfo : MonoBehaviour
 			_zombie = zombieHammer;
 			zombieNameLabel.text = Language.Get("KEY_HARVEY");
 			bodyTextLabel.text = Language.Get("KEY_HARVEY_DESC_1") + "\n\n" + Language.Get("KEY_HARVEY_DESC_2") + "\n\n" + Language.Get("KEY_HARVEY_DESC_3") + "\n\n" + Language.Get("KEY_HARVEY_DESC_4");
-			// This scale is never reset, so later types keep 24 or 26 until another case overrides
-			// it.
 			bodyTextLabel.transform.localScale = new Vector3(24.0f,24.0f,1.0f);
 			break;
 		case "Lurker":	
@@ -101,6 +107,8 @@ public class PopupZombieInfo : MonoBehaviour
 		// The pause menu is notified before the card and models are hidden.
 		pauseControl.OnZombiePopupHide();
 		
+		// A card closed before its model appeared shows no model afterwards.
+		CancelInvoke("ShowZombie");
 		HideAllZombies();
 		DialogRoot.SetActiveRecursively(false);
 	}

@@ -73,7 +73,11 @@ public class PrefManager : MonoBehaviour
     
     void OnApplicationQuit()
     {
-        WritePrefs();
+        // Until the prefs are read, there is nothing loaded to write over the saved progress.
+        if (_instance == this)
+        {
+            WritePrefs();
+        }
     }
 
     /// <summary>

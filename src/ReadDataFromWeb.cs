@@ -116,7 +116,18 @@ public class ReadDataFromWeb : MonoBehaviour
 			NETLOG("_SendQuery returned encrypted result: " + download.text);
 			if (download.text != null && download.text.Length > 1)
 			{
-				string sData = DecryptString(download.text, secretKey);
+				string sData;
+				try
+				{
+					sData = DecryptString(download.text, secretKey);
+				}
+				catch (Exception e)
+				{
+					// Text that is not base64 or not our ciphertext, such as an error page.
+					NETLOG("_SendQuery could not decrypt the result: " + e.Message);
+					OnDataReadFailed();
+					yield break;
+				}
 				NETLOG("_SendQuery decrypted result: " + sData);
 				OnDataReceived(sData);
 			}

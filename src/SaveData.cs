@@ -249,7 +249,7 @@ public class SaveData : MonoBehaviour
 			if (!_saveData.ContainsKey(key)) {
 				fVal = defaultValue;
 			} else {
-				fVal = _saveData.getInt(key);
+				fVal = _saveData.getFloat(key);
 			} 
 		} else {
 			fVal = PlayerPrefs.GetFloat(key, defaultValue);

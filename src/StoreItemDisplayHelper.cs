@@ -16,6 +16,8 @@ public class StoreItemDisplayHelper : MonoBehaviour
 	
 	public UILabel counter;
 	public GameObject counterRoot;
+	// Set once StoreManager has moved the cost label into the place of a hidden cost icon.
+	public bool costMoved;
 	StoreManager.StoreItem itemObject;
 
 	public StoreManager.StoreItem currentItem

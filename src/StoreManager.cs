@@ -458,10 +458,12 @@ public class StoreManager : MonoBehaviour
         bool defaultsUsed = availableItems.Length == 0;
                 
         DateTime now = DateTime.Now;
+        // A year back from February 29 is February 28, a date that exists.
+        DateTime yearAgo = now.AddYears(-1);
         
-        int lastDay = SaveData.GetInt("LastDayReadingStore", now.Day, false);
-        int lastMonth = SaveData.GetInt("LastMonthReadingStore", now.Month, false);
-        int lastYear = SaveData.GetInt("LastYearReadingStore", now.Year - 1, false);
+        int lastDay = SaveData.GetInt("LastDayReadingStore", yearAgo.Day, false);
+        int lastMonth = SaveData.GetInt("LastMonthReadingStore", yearAgo.Month, false);
+        int lastYear = SaveData.GetInt("LastYearReadingStore", yearAgo.Year, false);
         int lastHour = SaveData.GetInt("LastHourReadingStore", now.Hour, false);
         int lastMinute = SaveData.GetInt("LastMinuteReadingStore", now.Minute, false);
         
@@ -664,11 +666,13 @@ public class StoreManager : MonoBehaviour
             slot.banner.enabled = true;
         }
         
-        if (slot.costicon.enabled == false)
+        // The label moves into the icon's place once; a slot set up again keeps it there.
+        if (slot.costicon.enabled == false && !slot.costMoved)
         {
             Vector3 newCostPos = slot.cost.transform.localPosition;
             newCostPos.x -= 20;
             slot.cost.transform.localPosition = newCostPos;
+            slot.costMoved = true;
         }
         
         slot.currentItem = newItem;

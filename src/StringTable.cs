@@ -61,6 +61,9 @@ public class StringTable : MonoBehaviour
 
     private void OnDestroy()
     {
+        // A second table never became the instance, so its destruction leaves the instance alone.
+        if (_instance != this)
+            return;
         _instance = null;
         currentTable = null;
     }
@@ -160,7 +163,7 @@ public class StringTable : MonoBehaviour
 								string sizeAtt = xmlReader.GetAttribute("size");
 								if (sizeAtt != null && sizeAtt.Length > 0)
 								{
-									size = float.Parse(sizeAtt);
+									size = float.Parse(sizeAtt, System.Globalization.CultureInfo.InvariantCulture);
 								}
 	
 								if (key.Length > maxKeyLength)

@@ -254,7 +254,10 @@ public class ZombieDressUp : MonoBehaviour
 			}
 		}
 		// With no stored hat matched, the first slot is highlighted as the default choice.
-		this.storeSlots[0].GetComponent<DressingSlotHelper>().Highlight.active = !flag;
+		if (!flag)
+		{
+			this.storeSlots[0].GetComponent<DressingSlotHelper>().Highlight.active = true;
+		}
 	}
 
 	public void LoadAvailableAssets()

@@ -241,12 +241,10 @@ public class FrontEndTests : GameTest
         press(2);
         EngineHost.Step();
         Assert.Equal(-1, Application.loadedLevel);
-        Assert.True(keys[1].background.GetComponent<TweenScale>().enabled);
+        // A wrong code frees the keys for another try.
+        Assert.False(keys[1].background.GetComponent<TweenScale>().enabled);
         press(1);
-        press(2);
-        press(3);
-        EngineHost.Step();
-        Assert.Equal(-1, Application.loadedLevel);
+        Assert.True(keys[1].background.GetComponent<TweenScale>().enabled);
 
         keys[3].background.transform.localScale = new Vector3(90, 70, 1);
         press(-1);

@@ -173,5 +173,11 @@ public class MenuTests : GameTest
         GameObject creeper = null;
         LoadLevel(l => creeper = l.AddZombie(prefabs.creeper, Vector3.zero));
         Assert.NotNull(creeper.transform.Find("model/Bip01 Head/hat_crown(Clone)"));
+
+        // A saved hat that no longer exists is skipped.
+        prefs.equippedItems = "Creeper:hat_gone";
+        StartScene("Level01");
+        Assert.Equal(0, creeper.transform.Find("model/Bip01 Head").childCount);
+        Assert.Equal("HUD_invincizombie_button_none", GameObject.Find("invulnerable_button").GetComponent<UISprite>().spriteName);
     }
 }

@@ -27,6 +27,8 @@ public class SaveTests : GameTest
         prefs.playerCoins = 42;
         prefs.levelComplete[3] = true;
         prefs.purchasedItems = "invincible1:2";
+        prefs.achievements = "default:eat20,";
+        SaveData.SetFloat("volume", 0.5f);
         QuitAndRelaunch();
         LoadLevel(null);
         prefs = PrefManager.getInstance();
@@ -34,6 +36,17 @@ public class SaveTests : GameTest
         Assert.True(prefs.levelComplete[3]);
         Assert.Equal("invincible1:2", prefs.purchasedItems);
         Assert.Equal(Globals.saveVersion, prefs.prefsSaveVersion);
+        Assert.Equal(0.5f, SaveData.GetFloat("volume"));
+
+        // Quitting while the progress is still being read keeps the saved progress.
+        QuitAndRelaunch();
+        EngineHost.RegisterScene("Level01", () => Scenes.BuildLevel(prefabs, null));
+        EngineHost.LoadScene("Level01");
+        PrefManager loading = (PrefManager)Object.FindObjectOfType(typeof(PrefManager));
+        Assert.True(EngineHost.StepUntil(() => loading.retailBrainsCollected != null, 20));
+        QuitAndRelaunch();
+        LoadLevel(null);
+        Assert.Equal("default:eat20,", PrefManager.getInstance().achievements);
     }
 
     [Fact]
@@ -135,6 +148,9 @@ public class SaveTests : GameTest
         Assert.Equal("NO_SUCH_KEY", Language.Get("NO_SUCH_KEY"));
         Assert.False(Language.KeyExists("NO_SUCH_KEY"));
         Assert.Null(Language.GetEntry("KEY_THAT_IS_LONGER_THAN_THIRTY_TWO_CHARACTERS"));
+        Object.Destroy(new GameObject("StringTable").AddComponent<StringTable>().gameObject);
+        EngineHost.Step();
+        Assert.Equal("District 1", Language.Get("DISTRICT_01"));
 
         Assert.False(table.SetActiveLanguage("fr"));
         Assert.True(table.SetActiveLanguage("en"));
