@@ -144,7 +144,7 @@ public class AmmoCounter : MonoBehaviour
         multiplier = Mathf.CeilToInt((float) newCount / maxAmmoCount) - 1;
         if (multiplierObj)
         {
-            multiplierObj.guiText.text = multiplier.ToString();
+            multiplierObj.guiText.text = multiplier > 0 ? multiplier.ToString() : string.Empty;
         }
 
         bulletsToDisplay = newCount - multiplier * maxAmmoCount;

@@ -56,6 +56,7 @@ public class AttachObject : MonoBehaviour
     void Update()
     {
 		if (Detach) {
+            Detach = false;
             DetachAndDestroy(delayBeforeDestroy);
 		}
     }
@@ -125,19 +126,18 @@ public class AttachObject : MonoBehaviour
             break;
         }
 
-        // These local values are set before reparenting, and assigning parent keeps the world
-        // pose. So the offsets land relative to the old parent, not the node, unless the object
-        // was already under it.
-        transform.localPosition = attachTranslate;
-        transform.localRotation = Quaternion.Euler(attachRotDeg);
-        transform.localScale = attachScale;
-        
 		// Made kinematic before parenting so physics doesn't pull the accessory away from the
 		// moving node.
 		rigidbody.isKinematic = true;
 		
         
         transform.parent = attachParent;
+        
+        // Set after reparenting, since assigning parent keeps the world pose, so the offsets land
+        // relative to the node.
+        transform.localPosition = attachTranslate;
+        transform.localRotation = Quaternion.Euler(attachRotDeg);
+        transform.localScale = attachScale;
         
         // Copying layer and tag makes the accessory match its zombie for layer masks and tag
         // checks, such as the "Zombie" tag BaitBrain tests.
@@ -239,8 +239,7 @@ public class AttachObject : MonoBehaviour
     }
     
     /// <summary>
-    /// Update calls this every frame while Detach is true, so velocity is rerolled each frame and
-    /// Destroy is scheduled again each time.
+    /// Update calls this once when Detach is set, and clears the flag.
     /// </summary>
     public void DetachAndDestroy(float destroyTime)
     {

@@ -58,11 +58,11 @@ public class BaitBrain : MonoBehaviour
     
     void Update()
     {
-        // Once the timer object is gone, this fires every frame until the object is destroyed.
-        // FadeOutAndDestroy then runs repeatedly and sends BaitBrainExpired each time.
+        // Once the timer object is gone, the brain expires once and this script stops.
         if (pauseTimer == null && brainTime > 0.0f) {
             // Time out
             TimerExpired();
+            enabled = false;
         }
         else if (pauseTimer != null && !PauseMenu.isPaused) {
             _timeLeft -= Time.deltaTime;

@@ -56,7 +56,7 @@ public class DynamicVisionCone : MonoBehaviour
                 Vector3 hitVertex = eyes.InverseTransformPoint(rayHit.point);
                 vertices.Add( hitVertex );
                 float fracRadialComponent = hitVertex.magnitude / radius;
-                uv.Add( new Vector2( 0.0f, 1.01f ) );
+                uv.Add( new Vector2( 0.0f, fracRadialComponent ) );
             } else {
 				vertices.Add( localRayEnd );
                 uv.Add( new Vector2( 0.0f, 1.01f ) );

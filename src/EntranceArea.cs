@@ -7,8 +7,8 @@ public class EntranceArea : MonoBehaviour
 	private List<GameObject> deployedZombies = new List<GameObject>();
 
 	/// <summary>
-	/// Each Deploy starts a new coroutine; the deployed list is cleared at its start, so
-	/// overlapping deploys share it.
+	/// Each Deploy starts a new coroutine with its own list of deployed zombies, so overlapping
+	/// deploys each give the path to their own batch.
 	/// </summary>
 	public void Deploy(Vector3[] newPath)
 	{
@@ -20,7 +20,7 @@ public class EntranceArea : MonoBehaviour
 		SceneManager sm = SceneManager.getSceneManager();
 		Vector3 spawnPos = base.transform.position;
 		GameObject zContainer = GameObject.FindGameObjectWithTag("ZombieContainer");
-		this.deployedZombies.Clear();
+		List<GameObject> batch = this.deployedZombies = new List<GameObject>();
 		// Zombies are spawned by type in a fixed order, each 2.5 units behind the last along the
 		// entrance's facing, so the queue stretches backward from the entrance.
 		while (sm.availableCreepers > 0)
@@ -82,7 +82,7 @@ public class EntranceArea : MonoBehaviour
 		// Waiting one frame lets the new zombies run their Awake and Start before they receive a
 		// path.
 		yield return null;
-		foreach (GameObject zombie in this.deployedZombies)
+		foreach (GameObject zombie in batch)
 		{
 			zombie.GetComponent<Zombie>().SetPath(newPath);
 		}

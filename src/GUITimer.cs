@@ -47,7 +47,7 @@ public class GUITimer : MonoBehaviour {
 		Matrix4x4 proMatrix = GUI.matrix;
 		
 		bkgGuiRect = new Rect(this.screenPos.x-0.5f*this.background.width,
-		                      Screen.height - this.screenPos.y-0.5f*this.background.width,
+		                      Screen.height - this.screenPos.y-0.5f*this.background.height,
 		                      this.background.width,
 		                      this.background.height);
 		GUI.DrawTexture(bkgGuiRect, this.background);

@@ -19,7 +19,7 @@ public class Path : MonoBehaviour {
 	// We need to see them in the editor
 	public virtual void OnDrawGizmos()
 	{
-		Gizmos.DrawIcon(nodes[0], "path-small.png");
+		if(nodes.Count > 0) Gizmos.DrawIcon(nodes[0], "path-small.png");
 		
 		if(pathVisible && nodes.Count > 0)
 		{

@@ -304,7 +304,8 @@ public abstract class Zombie : MonoBehaviour
 		MaxPauseTime = 0;
 		RemainingPauseTime = 0;
 		
-		GetComponent<Walker>().enabled = true;
+		// During a planning phase the walker stays off until Release.
+		GetComponent<Walker>().enabled = !TweakableData.getTweakableData().usePlanningPhase || isReleased;
 		// Cancels any Unpause that was scheduled with Invoke, so a manual unpause is not repeated
 		// later.
 		CancelInvoke("Unpause");

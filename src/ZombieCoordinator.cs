@@ -161,8 +161,8 @@ public class ZombieCoordinator : MonoBehaviour {
 				{				
 					if(current_touches[i].phase == TouchPhase.Moved)
 					{
-						// This return leaves Update, so any later touches this frame are skipped.
-						if(completed_swipes.Contains(current_touches[i].fingerId)) return;
+						// A swipe already sent ignores its finger's moves; the other touches go on.
+						if(completed_swipes.Contains(current_touches[i].fingerId)) continue;
 						if(active_swipes[current_touches[i].fingerId] == null)	active_swipes[current_touches[i].fingerId] = new List<MyTouch>();
 						// Moves that stay in the same grid cell add nothing.
 						if(active_swipes[current_touches[i].fingerId][active_swipes[current_touches[i].fingerId].Count-1].floor_position.x == current_touches[i].floor_position.x && active_swipes[current_touches[i].fingerId][active_swipes[current_touches[i].fingerId].Count-1].floor_position.z == current_touches[i].floor_position.z)
@@ -177,7 +177,7 @@ public class ZombieCoordinator : MonoBehaviour {
 								createZombieMove(grabbed_zombies[current_touches[i].fingerId], path);
 								completed_swipes.Add(current_touches[i].fingerId);
 								
-								return;
+								continue;
 							}
 							
 							Zombie zom = grabbed_zombies[current_touches[i].fingerId].GetComponent<Zombie>();
@@ -200,7 +200,7 @@ public class ZombieCoordinator : MonoBehaviour {
 									executed_swipes.Add(path);
 									createZombieMove(grabbed_zombies[current_touches[i].fingerId], path);
 									completed_swipes.Add(current_touches[i].fingerId);
-									return;
+									continue;
 								}
 							}
 							
@@ -232,11 +232,12 @@ public class ZombieCoordinator : MonoBehaviour {
 						if(completed_swipes.Contains(current_touches[i].fingerId))
 						{
 							completed_swipes.Remove(current_touches[i].fingerId);
-							return;
+							continue;
 						}
 						if(active_swipes[current_touches[i].fingerId] == null)	active_swipes[current_touches[i].fingerId] = new List<MyTouch>();
 
-						active_swipes[current_touches[i].fingerId].Add(current_touches[i]);
+						// A release off the floor has no floor point; the path ends at the last one.
+						if(current_touches[i].floor_found) active_swipes[current_touches[i].fingerId].Add(current_touches[i]);
 
 						MyTouch[] path = active_swipes[current_touches[i].fingerId].ToArray();
 						executed_swipes.Add(path);

@@ -143,9 +143,9 @@ public class DeployTests : GameTest
         Assert.Equal(Zombie.ZombieType.Hammer, level.sceneManager.getZombieType());
     }
 
-    private static Touch TouchAt(Vector3 world, TouchPhase phase)
+    private static Touch TouchAt(Vector3 world, TouchPhase phase, int finger = 0)
     {
-        return new Touch { fingerId = 0, position = ScreenOf(world), phase = phase };
+        return new Touch { fingerId = finger, position = ScreenOf(world), phase = phase };
     }
 
     /// <summary>One finger: down on the first point, moved through the rest, lifted on the last.</summary>
@@ -211,5 +211,32 @@ public class DeployTests : GameTest
         Vector3 at = _zombie.transform.position;
         Swipe(new[] { at + Vector3.up }.Concat(Line(at + Vector3.right, new Vector3(16, 0, 0), 14)).ToArray());
         Assert.Equal(new Vector3(11, 0, 0), Scenes.PathLine().points3.Last());
+    }
+
+    [Fact]
+    public void AFingerSentEarlyDoesNotHoldUpTheOtherFingers()
+    {
+        prefabs.Tweaks.creeperTweaks.zombiePathLength = 4f;
+        GameObject other = null;
+        SwipeLevel(l =>
+        {
+            _zombie = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 0));
+            other = l.AddZombie(prefabs.creeper, new Vector3(-8, 0, 6));
+        });
+        Vector3[] far = new[] { new Vector3(-8, 1, 0) }.Concat(Line(new Vector3(-7, 0, 0), new Vector3(6, 0, 0), 13)).ToArray();
+        Vector3[] near = new[] { new Vector3(-8, 1, 6) }.Concat(Line(new Vector3(-7.5f, 0, 6), new Vector3(-5, 0, 6), 13)).ToArray();
+        for (int i = 0; i < far.Length; i++)
+        {
+            TouchPhase phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+            EngineHost.SetTouches(TouchAt(far[i], phase), TouchAt(near[i], phase, 1));
+            EngineHost.Step();
+        }
+        EngineHost.SetTouches(TouchAt(far.Last(), TouchPhase.Ended), TouchAt(near.Last(), TouchPhase.Ended, 1));
+        EngineHost.Step();
+        EngineHost.SetTouches();
+
+        Assert.True(_zombie.GetComponent<PathFollower>().hasPath);
+        Assert.True(other.GetComponent<PathFollower>().hasPath);
+        Assert.True(EngineHost.StepUntil(() => VectorXZ.Distance(other.transform.position, new Vector3(-5, 0, 6)) < 0.2f, 300));
     }
 }

@@ -96,6 +96,16 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void DuringPlanningAPauseAndUnpauseLeaveTheZombieStill()
+    {
+        prefabs.Tweaks.usePlanningPhase = true;
+        LoadLevel(l => _zombie = l.AddZombie(prefabs.creeper, new Vector3(0, 0, 0)));
+        Tap(_zombie);
+        Tap(_zombie);
+        Assert.False(_zombie.GetComponent<Walker>().enabled);
+    }
+
+    [Fact]
     public void ATapWithAnotherTypeSelectedReplacesTheCreeper()
     {
         int bonks = 0;
@@ -215,6 +225,7 @@ public class LevelTests : GameTest
     {
         GameObject brain = null;
         Level level = LoadLevel(l => brain = l.AddBaitBrain(new Vector3(5, 0, 5), 2f));
+        ExpiryCounter expired = level.sceneManagerObject.AddComponent<ExpiryCounter>();
         Assert.Single(Named("BaitTimer(Clone)"));
         EngineHost.StepSeconds(1f);
 
@@ -229,6 +240,13 @@ public class LevelTests : GameTest
         Assert.False(brain.GetComponent<Collider>().enabled);
         EngineHost.StepSeconds(1.1f);
         Assert.True(brain == null);
+        Assert.Equal(1, expired.count);
+    }
+
+    private class ExpiryCounter : MonoBehaviour
+    {
+        public int count;
+        void BaitBrainExpired() { count++; }
     }
 
     [Fact]

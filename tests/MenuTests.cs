@@ -151,12 +151,13 @@ public class MenuTests : GameTest
         prefs.playerCoins = 80;
         BuyButton(menu.powerupSlots[2]);
         Assert.Equal("hat_crown_on", crownSlot.ItemSprite.GetComponent<UISprite>().spriteName);
+        prefabs.hats[2].GetComponent<AttachObject>().offsets.Creeper.translate = new Vector3(0, 0.3f, 0);
         Click(crownSlot.gameObject);
         Assert.True(crownSlot.Highlight.activeSelf);
         Assert.False(noHatSlot.Highlight.activeSelf);
         Assert.Equal("Crown", menu.dressing.itemHeader.text);
         Assert.Equal("Creeper:hat_crown", prefs.equippedItems);
-        Assert.NotNull(creeperModel.transform.Find("model/Bip01 Head/hat_crown(Clone)"));
+        Assert.Equal(new Vector3(0, 0.3f, 0), creeperModel.transform.Find("model/Bip01 Head/hat_crown(Clone)").localPosition);
 
         prefs.levelComplete[10] = true;
         StartScene(SceneManager.MainMenuName);
@@ -171,8 +172,16 @@ public class MenuTests : GameTest
         Assert.Equal(3, SaveData.GetInt("DressingRoomCount"));
 
         GameObject creeper = null;
-        LoadLevel(l => creeper = l.AddZombie(prefabs.creeper, Vector3.zero));
-        Assert.NotNull(creeper.transform.Find("model/Bip01 Head/hat_crown(Clone)"));
+        Level level = LoadLevel(l => creeper = l.AddZombie(prefabs.creeper, Vector3.zero));
+        AttachObject worn = creeper.transform.Find("model/Bip01 Head/hat_crown(Clone)").GetComponent<AttachObject>();
+
+        // A hat set to detach is thrown off once.
+        worn.Detach = true;
+        EngineHost.Step();
+        Vector3 thrown = worn.rigidbody.velocity;
+        EngineHost.Step();
+        Assert.Null(worn.transform.parent);
+        Assert.Equal(thrown, worn.rigidbody.velocity);
 
         // A saved hat that no longer exists is skipped.
         prefs.equippedItems = "Creeper:hat_gone";
