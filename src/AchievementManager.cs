@@ -70,7 +70,7 @@ public class AchievementManager : MonoBehaviour
     /// </summary>
     bool CheckAndAddAchievement(string achievement)
     {
-        if (_prefMgr != null && !("," + _prefMgr.achievements).Contains("," + _userID + achievement + ","))
+        if (CheckAchievement(achievement))
         {
             _prefMgr.achievements += _userID + achievement + ",";
             OnAchievementEarned(achievement);

@@ -172,7 +172,7 @@ public class MenuTests : GameTest
         Assert.Equal(3, SaveData.GetInt("DressingRoomCount"));
 
         GameObject creeper = null;
-        Level level = LoadLevel(l => creeper = l.AddZombie(prefabs.creeper, Vector3.zero));
+        LoadLevel(l => creeper = l.AddZombie(prefabs.creeper, Vector3.zero));
         AttachObject worn = creeper.transform.Find("model/Bip01 Head/hat_crown(Clone)").GetComponent<AttachObject>();
 
         // A hat set to detach is thrown off once.
