@@ -67,17 +67,15 @@ public class ZombieDressUp : MonoBehaviour
 				this.nActiveModel = 0;
 			}
 			this.storeSlots = GameObject.FindGameObjectsWithTag("DressingSlot");
-			int num = 0;
-			GameObject[] array = this.storeSlots;
-			for (int i = 0; i < array.Length; i++)
+			int slotNumber = 0;
+			foreach (GameObject slot in this.storeSlots)
 			{
-				GameObject gameObject = array[i];
 				// Slots are renamed in the order the tag search returns them, which decides which
 				// vanity item each slot receives later.
-				gameObject.name = "slot" + num;
-				num++;
+				slot.name = "slot" + slotNumber;
+				slotNumber++;
 				// Slots stay hidden until LoadAvailableAssets fills and reactivates them.
-				gameObject.SetActiveRecursively(false);
+				slot.SetActiveRecursively(false);
 			}
 			this.storeGrid.repositionNow = true;
 		}
@@ -101,16 +99,14 @@ public class ZombieDressUp : MonoBehaviour
 			{
 				this.zombiesEnabled[3] = this.sceneManager.prefManager.levelComplete[30];
 			}
-			int num = 0;
-			bool[] array = this.zombiesEnabled;
-			for (int i = 0; i < array.Length; i++)
+			int enabledCount = 0;
+			foreach (bool zombieEnabled in this.zombiesEnabled)
 			{
-				bool flag = array[i];
-				num += ((!flag) ? 0 : 1);
+				enabledCount += zombieEnabled ? 1 : 0;
 			}
 			// Arrows only appear when there is more than one unlocked zombie to cycle through.
-			this.leftArrow.active = (num > 1);
-			this.rightArrow.active = (num > 1);
+			this.leftArrow.active = (enabledCount > 1);
+			this.rightArrow.active = (enabledCount > 1);
 		}
 		// Order matters: slots must exist before assets fill them, and saved hats must be loaded
 		// before Show attaches one.
@@ -133,13 +129,13 @@ public class ZombieDressUp : MonoBehaviour
 		}
 		this.ResetRotations();
 		this.zombieModels[this.nActiveModel].SetActiveRecursively(true);
-		foreach (GameObject current in this.loadedHats)
+		foreach (GameObject hat in this.loadedHats)
 		{
 			// Only the first saved hat belonging to the shown model is attached.
-			if (current != null && current.GetComponent<AttachObject>().parentObj == this.zombieModels[this.nActiveModel])
+			if (hat != null && hat.GetComponent<AttachObject>().parentObj == this.zombieModels[this.nActiveModel])
 			{
-				current.GetComponent<AttachObject>().AttachTo(this.zombieModels[this.nActiveModel]);
-				current.active = true;
+				hat.GetComponent<AttachObject>().AttachTo(this.zombieModels[this.nActiveModel]);
+				hat.active = true;
 				break;
 			}
 		}
@@ -148,16 +144,14 @@ public class ZombieDressUp : MonoBehaviour
 
 	private void Hide()
 	{
-		GameObject[] array = this.zombieModels;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject model in this.zombieModels)
 		{
-			GameObject gameObject = array[i];
-			gameObject.SetActiveRecursively(false);
-			TweenRotation component = gameObject.GetComponent<TweenRotation>();
-			if (component)
+			model.SetActiveRecursively(false);
+			TweenRotation rotation = model.GetComponent<TweenRotation>();
+			if (rotation)
 			{
-				component.Reset();
-				component.Play(true);
+				rotation.Reset();
+				rotation.Play(true);
 			}
 		}
 	}
@@ -190,12 +184,12 @@ public class ZombieDressUp : MonoBehaviour
 	public void BackOutOfDressingRoom()
 	{
 		this.ResetRotations();
-		int num = SaveData.GetInt("DressingRoomCount", 0, false);
-		num++;
-		SaveData.SetInt("DressingRoomCount", num, false);
+		int visitCount = SaveData.GetInt("DressingRoomCount", 0, false);
+		visitCount++;
+		SaveData.SetInt("DressingRoomCount", visitCount, false);
 		FlurryManager.ReportEvent("Visited Dressing Room");
 		// Every third visit to the dressing room shows the offerwall after a short delay.
-		if (num % 3 == 0)
+		if (visitCount % 3 == 0)
 		{
 			SceneManager.ShowOfferwallDelayed(0.5f);
 		}
@@ -205,20 +199,20 @@ public class ZombieDressUp : MonoBehaviour
 	{
 		for (int i = 0; i < this.zombieModels.Length; i++)
 		{
-			GameObject gameObject = this.zombieModels[i];
-			TweenRotation component = gameObject.GetComponent<TweenRotation>();
-			if (component == null)
+			GameObject model = this.zombieModels[i];
+			TweenRotation rotation = model.GetComponent<TweenRotation>();
+			if (rotation == null)
 			{
-				component = gameObject.AddComponent<TweenRotation>();
+				rotation = model.AddComponent<TweenRotation>();
 			}
-			component.from = gameObject.transform.rotation.eulerAngles;
+			rotation.from = model.transform.rotation.eulerAngles;
 			// Every model turns toward 180 degrees on y from wherever it currently faces.
-			component.to.Set(0f, 180f, 0f);
-			component.method = UITweener.Method.EaseInOut;
-			component.style = UITweener.Style.Once;
-			component.duration = 1f;
-			component.Reset();
-			component.Play(true);
+			rotation.to.Set(0f, 180f, 0f);
+			rotation.method = UITweener.Method.EaseInOut;
+			rotation.style = UITweener.Style.Once;
+			rotation.duration = 1f;
+			rotation.Reset();
+			rotation.Play(true);
 		}
 	}
 
@@ -235,26 +229,24 @@ public class ZombieDressUp : MonoBehaviour
 	private void HighlightZombieHat()
 	{
 		string storedZombieHatName = this.GetStoredZombieHatName(this.zombieModels[this.nActiveModel]);
-		bool flag = false;
-		GameObject[] array = this.storeSlots;
-		for (int i = 0; i < array.Length; i++)
+		bool matched = false;
+		foreach (GameObject slot in this.storeSlots)
 		{
-			GameObject gameObject = array[i];
-			DressingSlotHelper component = gameObject.GetComponent<DressingSlotHelper>();
+			DressingSlotHelper slotHelper = slot.GetComponent<DressingSlotHelper>();
 			// Hat names in saved preferences are compared to the prefab asset names, not to
 			// instance names.
-			if (storedZombieHatName != null && component.prefabItem != null && component.prefabItem.name.CompareTo(storedZombieHatName) == 0)
+			if (storedZombieHatName != null && slotHelper.prefabItem != null && slotHelper.prefabItem.name.CompareTo(storedZombieHatName) == 0)
 			{
-				component.Highlight.active = true;
-				flag = true;
+				slotHelper.Highlight.active = true;
+				matched = true;
 			}
 			else
 			{
-				component.Highlight.active = false;
+				slotHelper.Highlight.active = false;
 			}
 		}
 		// With no stored hat matched, the first slot is highlighted as the default choice.
-		if (!flag)
+		if (!matched)
 		{
 			this.storeSlots[0].GetComponent<DressingSlotHelper>().Highlight.active = true;
 		}
@@ -262,43 +254,37 @@ public class ZombieDressUp : MonoBehaviour
 
 	public void LoadAvailableAssets()
 	{
-		int num = 0;
-		GameObject[] array = this.vanityItems;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.vanityItems.Length; i++)
 		{
-			Object @object = array[i];
 			// Vanity item i goes into slot i, so there must be at least as many slots as vanity
 			// items or indexing overflows.
-			if (this.storeSlots != null && this.storeSlots[num] != null)
+			if (this.storeSlots != null && this.storeSlots[i] != null)
 			{
-				DressingSlotHelper component = this.storeSlots[num].GetComponent<DressingSlotHelper>();
-				AttachObject component2 = this.vanityItems[num].GetComponent<AttachObject>();
-				component.purchaseID = component2.purchaseID;
-				component.CanEnable = this.CheckPlayerOwns(component2.purchaseID);
-				this.storeSlots[num].SetActiveRecursively(true);
-				component.ItemSprite.GetComponent<UISprite>().spriteName = ((!component.CanEnable) ? component2.displaySpriteDisabled : component2.displaySpriteEnabled);
-				component.prefabItem = this.vanityItems[num];
-				component.ItemSprite.GetComponent<UISprite>().MakePixelPerfect();
-				component.ItemSprite.GetComponent<UISprite>().MarkAsChanged();
+				DressingSlotHelper slotHelper = this.storeSlots[i].GetComponent<DressingSlotHelper>();
+				AttachObject item = this.vanityItems[i].GetComponent<AttachObject>();
+				slotHelper.purchaseID = item.purchaseID;
+				slotHelper.CanEnable = this.CheckPlayerOwns(item.purchaseID);
+				this.storeSlots[i].SetActiveRecursively(true);
+				slotHelper.ItemSprite.GetComponent<UISprite>().spriteName = (slotHelper.CanEnable ? item.displaySpriteEnabled : item.displaySpriteDisabled);
+				slotHelper.prefabItem = this.vanityItems[i];
+				slotHelper.ItemSprite.GetComponent<UISprite>().MakePixelPerfect();
+				slotHelper.ItemSprite.GetComponent<UISprite>().MarkAsChanged();
 			}
-			num++;
 		}
 		this.storeGrid.repositionNow = true;
 	}
 
 	public void RefreshAvailableItems()
 	{
-		GameObject[] array = this.storeSlots;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject slot in this.storeSlots)
 		{
-			GameObject gameObject = array[i];
-			DressingSlotHelper component = gameObject.GetComponent<DressingSlotHelper>();
-			component.CanEnable = this.CheckPlayerOwns(component.purchaseID);
-			if (component.CanEnable && component.prefabItem != null)
+			DressingSlotHelper slotHelper = slot.GetComponent<DressingSlotHelper>();
+			slotHelper.CanEnable = this.CheckPlayerOwns(slotHelper.purchaseID);
+			if (slotHelper.CanEnable && slotHelper.prefabItem != null)
 			{
-				AttachObject component2 = component.prefabItem.GetComponent<AttachObject>();
-				component.ItemSprite.GetComponent<UISprite>().spriteName = ((!component.CanEnable) ? component2.displaySpriteDisabled : component2.displaySpriteEnabled);
-				component.ItemSprite.GetComponent<UISprite>().MakePixelPerfect();
+				AttachObject item = slotHelper.prefabItem.GetComponent<AttachObject>();
+				slotHelper.ItemSprite.GetComponent<UISprite>().spriteName = (slotHelper.CanEnable ? item.displaySpriteEnabled : item.displaySpriteDisabled);
+				slotHelper.ItemSprite.GetComponent<UISprite>().MakePixelPerfect();
 			}
 		}
 		this.storeGrid.repositionNow = true;
@@ -326,51 +312,41 @@ public class ZombieDressUp : MonoBehaviour
 	/// </summary>
 	private void SetZombieHatPreference(GameObject zombie, string prefabName)
 	{
-		string text = this.sceneManager.prefManager.equippedItems;
-		char[] separator = new char[]
-		{
-			','
-		};
-		string[] array = text.Split(separator);
-		string key = global::ZombieDressUp.GetZombieType(zombie);
-		bool flag = false;
-		string text2 = string.Empty;
+		string[] pairs = this.sceneManager.prefManager.equippedItems.Split(',');
+		string key = GetZombieType(zombie);
+		bool found = false;
+		string equipped = string.Empty;
 		// An empty string splits into one empty entry, which is treated as no saved pairs.
-		if (array.Length > 0 && array[0].Length > 0)
+		if (pairs.Length > 0 && pairs[0].Length > 0)
 		{
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (string pair in pairs)
 			{
-				string text3 = array2[i];
-				string[] array3 = text3.Split(new char[]
+				string[] typeAndHat = pair.Split(':');
+				if (typeAndHat[0] == key)
 				{
-					':'
-				});
-				if (array3[0] == key)
-				{
-					flag = true;
-					array3[1] = prefabName;
+					found = true;
+					typeAndHat[1] = prefabName;
 				}
 				// Entries with an empty type are dropped while the string is rebuilt.
-				if (array3[0].Length > 0)
+				if (typeAndHat[0].Length > 0)
 				{
-					if (text2.Length > 0)
+					if (equipped.Length > 0)
 					{
-						text2 += ",";
+						equipped += ",";
 					}
-					text2 = text2 + array3[0] + ":" + array3[1];
+					equipped = equipped + typeAndHat[0] + ":" + typeAndHat[1];
 				}
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
-			if (text2.Length > 0)
+			if (equipped.Length > 0)
 			{
-				text2 += ",";
+				equipped += ",";
 			}
-			text2 = text2 + key + ":" + prefabName;
+			equipped = equipped + key + ":" + prefabName;
 		}
-		this.sceneManager.prefManager.equippedItems = text2;
+		this.sceneManager.prefManager.equippedItems = equipped;
 	}
 
 	/// <summary>
@@ -379,33 +355,24 @@ public class ZombieDressUp : MonoBehaviour
 	/// </summary>
 	private void InitZombieHatChoices()
 	{
-		string text = this.sceneManager.prefManager.equippedItems;
-		string[] array = text.Split(new char[]
+		string[] pairs = this.sceneManager.prefManager.equippedItems.Split(',');
+		if (pairs.Length > 0 && pairs[0].Length > 0)
 		{
-			','
-		});
-		if (array.Length > 0 && array[0].Length > 0)
-		{
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (string pair in pairs)
 			{
-				string text2 = array2[i];
-				string[] array3 = text2.Split(new char[]
+				string[] typeAndHat = pair.Split(':');
+				if (typeAndHat[0].Length > 0)
 				{
-					':'
-				});
-				if (array3[0].Length > 0)
-				{
-					GameObject zombieFromTypeName = this.GetZombieFromTypeName(array3[0]);
-					GameObject hatFromTypeName = this.GetHatFromTypeName(array3[1]);
+					GameObject zombieModel = this.GetZombieFromTypeName(typeAndHat[0]);
+					GameObject hatPrefab = this.GetHatFromTypeName(typeAndHat[1]);
 					// Pairs naming an unknown zombie type or hat are skipped, so an empty hat name
 					// creates nothing.
-					if (zombieFromTypeName != null && hatFromTypeName != null)
+					if (zombieModel != null && hatPrefab != null)
 					{
-						GameObject gameObject = (GameObject)Object.Instantiate(hatFromTypeName);
-						gameObject.GetComponent<AttachObject>().parentObj = zombieFromTypeName;
-						gameObject.active = false;
-						this.loadedHats.Add(gameObject);
+						GameObject hat = (GameObject)Object.Instantiate(hatPrefab);
+						hat.GetComponent<AttachObject>().parentObj = zombieModel;
+						hat.active = false;
+						this.loadedHats.Add(hat);
 					}
 				}
 			}
@@ -414,14 +381,12 @@ public class ZombieDressUp : MonoBehaviour
 
 	private void ClearAllSelections()
 	{
-		GameObject[] array = this.storeSlots;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject slot in this.storeSlots)
 		{
-			GameObject gameObject = array[i];
-			if (gameObject.active)
+			if (slot.active)
 			{
-				gameObject.GetComponent<DressingSlotHelper>().Highlight.active = false;
-				gameObject.GetComponent<DressingSlotHelper>().Checkbox.active = false;
+				slot.GetComponent<DressingSlotHelper>().Highlight.active = false;
+				slot.GetComponent<DressingSlotHelper>().Checkbox.active = false;
 			}
 		}
 	}
@@ -438,24 +403,24 @@ public class ZombieDressUp : MonoBehaviour
 		{
 			this.ClearAllSelections();
 			dressingSlotHelper.Highlight.active = true;
-			AttachObject componentInChildren = this.zombieModels[this.nActiveModel].GetComponentInChildren<AttachObject>();
-			if (componentInChildren != null)
+			AttachObject wornHat = this.zombieModels[this.nActiveModel].GetComponentInChildren<AttachObject>();
+			if (wornHat != null)
 			{
 				// The current hat is removed from the model after a one-second delay before the
 				// new one goes on.
-				componentInChildren.DetachAndDestroy(1f);
+				wornHat.DetachAndDestroy(1f);
 			}
 			// A "none" item clears the hat: the empty preference is saved and no instance is
 			// created.
 			if (dressingSlotHelper.prefabItem.GetComponent<AttachObject>().purchaseID.CompareTo("none") != 0)
 			{
-				GameObject gameObject = (GameObject)Object.Instantiate(dressingSlotHelper.prefabItem);
-				gameObject.GetComponent<AttachObject>().AttachTo(this.zombieModels[this.nActiveModel]);
+				GameObject hat = (GameObject)Object.Instantiate(dressingSlotHelper.prefabItem);
+				hat.GetComponent<AttachObject>().AttachTo(this.zombieModels[this.nActiveModel]);
 				// The preference is written both to the inventory manager and to the local
 				// equippedItems string.
 				this.sceneManager.inventoryManager.SetZombieHatPreference(this.zombieModels[this.nActiveModel], dressingSlotHelper.prefabItem.name);
 				this.SetZombieHatPreference(this.zombieModels[this.nActiveModel], dressingSlotHelper.prefabItem.name);
-				this.ReplaceActiveHat(gameObject, this.zombieModels[this.nActiveModel]);
+				this.ReplaceActiveHat(hat, this.zombieModels[this.nActiveModel]);
 			}
 			else
 			{
@@ -467,23 +432,13 @@ public class ZombieDressUp : MonoBehaviour
 
 	private string GetStoredZombieHatName(GameObject zombie)
 	{
-		string zombieType = global::ZombieDressUp.GetZombieType(zombie);
-		string text = this.sceneManager.prefManager.equippedItems;
-		string[] array = text.Split(new char[]
+		string zombieType = GetZombieType(zombie);
+		foreach (string pair in this.sceneManager.prefManager.equippedItems.Split(','))
 		{
-			','
-		});
-		string[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
-		{
-			string text2 = array2[i];
-			string[] array3 = text2.Split(new char[]
+			string[] typeAndHat = pair.Split(':');
+			if (typeAndHat[0].CompareTo(zombieType) == 0)
 			{
-				':'
-			});
-			if (array3[0].CompareTo(zombieType) == 0)
-			{
-				return array3[1];
+				return typeAndHat[1];
 			}
 		}
 		return null;
@@ -495,32 +450,30 @@ public class ZombieDressUp : MonoBehaviour
 	/// </summary>
 	private void ReplaceActiveHat(GameObject newHat, GameObject zombie)
 	{
-		GameObject gameObject = null;
-		foreach (GameObject current in this.loadedHats)
+		GameObject oldHat = null;
+		foreach (GameObject hat in this.loadedHats)
 		{
-			if (current != null && current.GetComponent<AttachObject>().parentObj == zombie)
+			if (hat != null && hat.GetComponent<AttachObject>().parentObj == zombie)
 			{
-				current.GetComponent<AttachObject>().parentObj = null;
-				gameObject = current;
+				hat.GetComponent<AttachObject>().parentObj = null;
+				oldHat = hat;
 				break;
 			}
 		}
-		if (gameObject != null)
+		if (oldHat != null)
 		{
-			this.loadedHats.Remove(gameObject);
+			this.loadedHats.Remove(oldHat);
 		}
 		this.loadedHats.Add(newHat);
 	}
 
 	private GameObject GetZombieFromTypeName(string zombieType)
 	{
-		GameObject[] array = this.zombieModels;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject model in this.zombieModels)
 		{
-			GameObject gameObject = array[i];
-			if ((gameObject.GetComponent<Creeper>() != null && zombieType == "Creeper") || (gameObject.GetComponent<Chunker>() != null && zombieType == "Chunker") || (gameObject.GetComponent<Screamer>() != null && zombieType == "Screamer") || (gameObject.GetComponent<Hammer>() != null && zombieType == "Hammer") || (gameObject.GetComponent<Lurker>() != null && zombieType == "Lurker") || (gameObject.GetComponent<Lunger>() != null && zombieType == "Lunger"))
+			if ((model.GetComponent<Creeper>() != null && zombieType == "Creeper") || (model.GetComponent<Chunker>() != null && zombieType == "Chunker") || (model.GetComponent<Screamer>() != null && zombieType == "Screamer") || (model.GetComponent<Hammer>() != null && zombieType == "Hammer") || (model.GetComponent<Lurker>() != null && zombieType == "Lurker") || (model.GetComponent<Lunger>() != null && zombieType == "Lunger"))
 			{
-				return gameObject;
+				return model;
 			}
 		}
 		return null;
@@ -528,13 +481,11 @@ public class ZombieDressUp : MonoBehaviour
 
 	private GameObject GetHatFromTypeName(string hatType)
 	{
-		GameObject[] array = this.vanityItems;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject hat in this.vanityItems)
 		{
-			GameObject gameObject = array[i];
-			if (gameObject.name == hatType)
+			if (hat.name == hatType)
 			{
-				return gameObject;
+				return hat;
 			}
 		}
 		return null;
