@@ -48,12 +48,12 @@ public class DistrictInfo : MonoBehaviour
 	void OnDistrictDownloadComplete() {
 		_queuedDownload = false;
 		_requestedFreeDownload = false;
-		int temp = 0;
+		int districtBrains = 0;
 
 		bool packCostsCash = StoreManager.getInstance().CheckLevelPackCost(inAppPurchaseID) > 0;
 		// With a paid pack, the tab is unlocked outright. A free pack still needs the brain
 		// threshold.
-		this.Locked = packCostsCash == false && CheckDistrictPrerequisites(out temp) == false;	// Progression then cost is real money
+		this.Locked = packCostsCash == false && CheckDistrictPrerequisites(out districtBrains) == false;	// Progression then cost is real money
 		
 		if (GetComponent<Animation>() != null && !Locked)
 			GetComponent<Animation>().Play("district_unlock");
@@ -176,7 +176,6 @@ public class DistrictInfo : MonoBehaviour
 		if (District == 1) {return true;}
 		PrefManager prefMan = SceneManager
 			.getSceneManager ().prefManager;
-		StoreManager storeMan = StoreManager.getInstance ();
 		
 		// Sums brains from the previous district's slots. For example, district 3 with 10 slots
 		// reads indices 10 to 19. This assumes every district has the same slot count.
@@ -194,7 +193,6 @@ public class DistrictInfo : MonoBehaviour
 		int districtBrains = 0;
 		PrefManager prefMan = SceneManager
 			.getSceneManager ().prefManager;
-		StoreManager storeMan = StoreManager.getInstance ();
 		
 		// Sums brains from this district's own slots, for the counter shown against 30.
 		int startSlot = (District-1) * levelSlots.slots.Length;

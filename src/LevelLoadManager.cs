@@ -50,8 +50,8 @@ public class LevelLoadManager : MonoBehaviour {
             bool bLocked = false;
 
 			slots[i].GetComponent<LevelSlotHelper>().SetupLevel(sceneName, nCurrentStage, (i + 1),
-                                                        prefManager.levelComplete[(levelIndex + i)], bLocked, -1,                                               
-                                                        prefManager.levelBrainsCollected[(levelIndex + i)]);
+                                                        prefManager.levelComplete[index], bLocked, -1,                                               
+                                                        prefManager.levelBrainsCollected[index]);
 			
         }
 		

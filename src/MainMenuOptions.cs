@@ -64,7 +64,7 @@ public class MainMenuOptions : MonoBehaviour
         // optionsVisible.
         OptionsClicked();
 
-        SceneManager sceneManager = (SceneManager)SceneManager.getSceneManager();
+        SceneManager sceneManager = SceneManager.getSceneManager();
         sceneManager.GetComponent<AudioSource>().volume = (bSoundEnabled) ? 1.0f : 0.0f;
     }
 

@@ -29,8 +29,7 @@ public class PlatformEnabler : MonoBehaviour
 		GameObject[] disabling = null;
 		
 		// If we're building for Nook, enable those objects, and disable both those for Google and Amazon
-		bool isNookBuild = Globals.isNookBuild;
-		if (isNookBuild)
+		if (Globals.isNookBuild)
 		{
 			enabling = nookEnable;
 			disabling = nookDisable;

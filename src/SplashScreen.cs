@@ -32,8 +32,7 @@ public class SplashScreen : MonoBehaviour
         {
             tex.gameObject.active = false;
 
-            TweenAlpha tween = null;
-            tween = tex.GetComponent<TweenAlpha>();
+            TweenAlpha tween = tex.GetComponent<TweenAlpha>();
             if (null == tween)
             {
                 tween = tex.gameObject.AddComponent<TweenAlpha>();

@@ -261,7 +261,7 @@ public class StoreManager : MonoBehaviour
                         else if (item.purchaseID.CompareTo(InventoryManager.invulnerableID) == 0)
                         {
                             int count = CheckPlayerOwnsCount(InventoryManager.invulnerableID, _sceneManager.prefManager);
-                            slot.counterRoot.SetActiveRecursively((count > 0) ? true : false);
+                            slot.counterRoot.SetActiveRecursively(count > 0);
                             slot.counter.text = count.ToString();
                                                    
                         }
@@ -571,7 +571,7 @@ public class StoreManager : MonoBehaviour
                         
                         powerupSlotsHeader.SetActiveRecursively(true);
                         
-                        if (newItem.purchaseID == "invincible1")
+                        if (newItem.purchaseID == InventoryManager.invulnerableID)
                         {
                             int count = CheckPlayerOwnsCount(InventoryManager.invulnerableID, _sceneManager.prefManager);
                             if (count > 0)
@@ -625,7 +625,7 @@ public class StoreManager : MonoBehaviour
         slot.icon.spriteName = newItem.displaySprite;
         
         slot.costicon.spriteName = "brain_buck_icon_store";
-        slot.costicon.enabled = (newItem.type != itemTypeEnum.powerup) ? false : true;
+        slot.costicon.enabled = (newItem.type == itemTypeEnum.powerup);
         
         
         if (newItem.purchaseID == FullVersionUpsellID)
@@ -778,8 +778,8 @@ public class StoreManager : MonoBehaviour
             {
                 if (slot.currentItem != null)
                 {
-                    bool needSplit = (!CheckPlayerOwns(slot.currentItem.purchaseID));
-                    if (needSplit)
+                    bool notOwned = (!CheckPlayerOwns(slot.currentItem.purchaseID));
+                    if (notOwned)
                     {
                         displayedLevelCount++;
                     }
