@@ -15,12 +15,12 @@ public class Creeper : Zombie
 			// across different frames.
 			this.InvokeRepeating("UpdateHordeCenter", Random.value, 1f);
 			base.transform.FindChild("zombieHandle").gameObject.active = false;
-			GameObject gameObject = GameObject.FindGameObjectWithTag("ZombieContainer");
-			foreach (Transform transform in gameObject.transform)
+			GameObject zombieContainer = GameObject.FindGameObjectWithTag("ZombieContainer");
+			foreach (Transform zombie in zombieContainer.transform)
 			{
-				if (transform.GetComponent<Herder>())
+				if (zombie.GetComponent<Herder>())
 				{
-					this.herder = transform.gameObject;
+					this.herder = zombie.gameObject;
 					break;
 				}
 			}
@@ -66,16 +66,16 @@ public class Creeper : Zombie
 
 	private void UpdateHordeCenter()
 	{
-		Vector3 zero = Vector3.zero;
-		int num = 0;
-		GameObject gameObject = GameObject.FindGameObjectWithTag("ZombieContainer");
-		foreach (Transform transform in gameObject.transform)
+		Vector3 hordeCenter = Vector3.zero;
+		int hordeCount = 0;
+		GameObject zombieContainer = GameObject.FindGameObjectWithTag("ZombieContainer");
+		foreach (Transform zombie in zombieContainer.transform)
 		{
 			// Only creepers that have not fed count toward the horde center.
-			if (transform.GetComponent<Creeper>() && !transform.GetComponent<Zombie>().HasFed())
+			if (zombie.GetComponent<Creeper>() && !zombie.GetComponent<Zombie>().HasFed())
 			{
-				num++;
-				zero += transform.position;
+				hordeCount++;
+				hordeCenter += zombie.position;
 			}
 		}
 	}

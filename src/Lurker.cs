@@ -14,9 +14,9 @@ public class Lurker : Zombie
 	private void Awake()
 	{
 		this.tweakables = TweakableData.getTweakableData().lurkerTweaks;
-		SkinnedMeshRenderer componentInChildren = base.GetComponentInChildren<SkinnedMeshRenderer>();
+		SkinnedMeshRenderer skin = base.GetComponentInChildren<SkinnedMeshRenderer>();
 		// The original materials are kept so they can be restored once the lurker moves.
-		this.normalMaterials = componentInChildren.materials;
+		this.normalMaterials = skin.materials;
 		this.prevPos = base.transform.position;
 	}
 
@@ -26,18 +26,18 @@ public class Lurker : Zombie
 		{
 			return;
 		}
-		SkinnedMeshRenderer componentInChildren = base.GetComponentInChildren<SkinnedMeshRenderer>();
+		SkinnedMeshRenderer skin = base.GetComponentInChildren<SkinnedMeshRenderer>();
 		// Speed in units per second from the move since last frame; under 0.5 counts as still.
-		float num = Vector3.Distance(this.prevPos, base.transform.position) / Time.deltaTime;
+		float speed = Vector3.Distance(this.prevPos, base.transform.position) / Time.deltaTime;
 		this.prevPos = base.transform.position;
-		if (num < 0.5f)
+		if (speed < 0.5f)
 		{
-			componentInChildren.materials = this.invisibleMaterials;
+			skin.materials = this.invisibleMaterials;
 			this.isActivated = true;
 		}
 		else
 		{
-			componentInChildren.materials = this.normalMaterials;
+			skin.materials = this.normalMaterials;
 			this.isActivated = false;
 		}
 		this.UpdatePauseFX();

@@ -21,11 +21,9 @@ public class Screamer : Zombie
 		base.Start();
 		this.screamFXObject.active = false;
 		this.visionCone.active = false;
-		GameObject[] array = this.cryFXObjects;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject cryFX in this.cryFXObjects)
 		{
-			GameObject gameObject = array[i];
-			gameObject.active = false;
+			cryFX.active = false;
 		}
 	}
 
@@ -51,30 +49,28 @@ public class Screamer : Zombie
 		this.isActivated = !this.isActivated;
 		this.screamFXObject.active = this.isActivated;
 		this.visionCone.active = this.isActivated;
-		GameObject[] array = this.cryFXObjects;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject cryFX in this.cryFXObjects)
 		{
-			GameObject gameObject = array[i];
-			gameObject.active = this.isActivated;
+			cryFX.active = this.isActivated;
 		}
 		if (this.isActivated)
 		{
-			GameObject gameObject2 = GameObject.FindGameObjectWithTag("HumanContainer");
-			foreach (Transform transform in gameObject2.transform)
+			GameObject humanContainer = GameObject.FindGameObjectWithTag("HumanContainer");
+			foreach (Transform human in humanContainer.transform)
 			{
 				// Only humans within screamerRadius on the ground plane are alerted when screaming
 				// starts.
-				if (VectorXZ.Distance(transform.position, base.transform.position) < TweakableData.getTweakableData().screamerRadius)
+				if (VectorXZ.Distance(human.position, base.transform.position) < TweakableData.getTweakableData().screamerRadius)
 				{
-					transform.SendMessage("ZombieEnteredAwareness", base.gameObject);
+					human.SendMessage("ZombieEnteredAwareness", base.gameObject);
 				}
 			}
 		}
 		else
 		{
-			GameObject gameObject3 = GameObject.FindGameObjectWithTag("HumanContainer");
+			GameObject humanContainer = GameObject.FindGameObjectWithTag("HumanContainer");
 			// Stopping tells every object under the human container, not only those within range.
-			gameObject3.BroadcastMessage("ZombieExitedAwareness", base.gameObject);
+			humanContainer.BroadcastMessage("ZombieExitedAwareness", base.gameObject);
 		}
 	}
 }
