@@ -166,10 +166,7 @@ public class AttachObject : MonoBehaviour
             
             foreach (Transform trans in allTransforms)
             {
-                var name1 = trans.gameObject.name;
-                var name2 = node;
-                var compareResult = name1.CompareTo(name2);
-                if (compareResult == 0) {
+                if (trans.gameObject.name.CompareTo(node) == 0) {
                     // Position snaps only when the node is found. A missing node leaves the child
                     // where it is and still parents it to the root.
                     childObject.transform.position = trans.position;

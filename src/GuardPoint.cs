@@ -24,10 +24,10 @@ public class GuardPoint : MonoBehaviour
 	
 		Gizmos.color = Color.magenta;
 		// Draws a 5 unit ray for each sweep direction, to preview what the guard will face.
-		foreach( float anim in sweepDirections )
+		foreach( float sweepDirection in sweepDirections )
 		{
 			Gizmos.DrawRay( transform.position,
-				5.0f * ( Quaternion.AngleAxis( anim, Vector3.up ) * transform.forward ) );
+				5.0f * ( Quaternion.AngleAxis( sweepDirection, Vector3.up ) * transform.forward ) );
 		}
 	}
 }

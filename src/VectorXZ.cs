@@ -23,10 +23,10 @@ public class VectorXZ
 	public static Vector3 RandomPointInCircle(Vector3 center, float radius)
 	{
 		// Uniform point within radius, offset on x and z; y stays at the center's height.
-		Vector2 v = radius * Random.insideUnitCircle;
-		Vector3 v2 = center;
-		v2.x += v.x;
-		v2.z += v.y;
-		return v2;
+		Vector2 offset = radius * Random.insideUnitCircle;
+		Vector3 point = center;
+		point.x += offset.x;
+		point.z += offset.y;
+		return point;
 	}
 }

@@ -91,13 +91,13 @@ public class zombieApocalypse : MonoBehaviour
 	{
 		// Score = (500 per human + 1000 per bait brain) times zombies remaining; e.g. humans 4,
 		// brains 1, start 5, lost 2: 3000 * 7 = 21000.
-		double totalGuesses = numHumansDefeated*500;
+		double totalScore = numHumansDefeated*500;
 
-		totalGuesses += SceneManager.getSceneManager().awardedBaitBrains * 1000;
+		totalScore += SceneManager.getSceneManager().awardedBaitBrains * 1000;
 
-		totalGuesses *= (numHumansDefeated - numZombiesLost + numStartingZombies); 
+		totalScore *= (numHumansDefeated - numZombiesLost + numStartingZombies); 
 		
-		return totalGuesses;
+		return totalScore;
 	}
 	
 	public void clearRecords()
