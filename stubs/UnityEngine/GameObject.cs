@@ -163,9 +163,6 @@ namespace UnityEngine
 
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
         public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
     }
